@@ -1,0 +1,11 @@
+namespace IntegrationData.HttpUtils
+{
+	/// <summary>
+	/// Success is 0, so an unset response type reads as Success.
+	/// </summary>
+	public enum HttpResponseType {
+		Success,
+		Error,
+		Timeout
+	}
+}

@@ -1,0 +1,6 @@
+public class SeafriendType
+{
+	public SeafriendType ()
+	{
+	}
+}
