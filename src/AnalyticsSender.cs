@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using EasyJSON;
 using UnityEngine;
 using com.adjust.sdk;
 
@@ -46,6 +45,7 @@ public class AnalyticsSender : MonoBehaviour
     public string AdjustAndroidToken;
     public string EventTrackerAppAndroid;
     public string EventTrackerAppIOS;
+    public string EventTrackerUrl;
 
     public static OpenedLevelData OLevelData = null;
 
@@ -108,6 +108,7 @@ public class AnalyticsSender : MonoBehaviour
         // Each call to Init replaces the worker list with a new empty one. SendEvent iterates this
         // list, so Init must run before any event is sent.
         _workers = new List<IAnalyticsWorker>();
+        _workers.Add(new EventTrackerWorker(EventTrackerUrl, Application.platform == RuntimePlatform.IPhonePlayer ? EventTrackerAppIOS : EventTrackerAppAndroid));
 
         // IdBridge starts as null and must be assigned before Init. Its Init runs before the id
         // lookups that follow.

@@ -48,14 +48,14 @@ public class EverydayGiftWindow : BaseWindow
 				      DayText[i].Text = (i + 1).ToString() + " " + poster_text;  
 				       DayText[i].TextMesh.color = Color.white;
 				       DayText[i].EffectColor = new Color32(3, 67, 139, 255);
-				       DayText[i].RefreshEffectColor();
+				       DayText[i].RefreshEffect();
 			       }
 			       else
 			       {
 				       DayText[i].Text = LangManager.GetText(LangElement.Today);
 				       DayText[i].TextMesh.color = new Color32(122, 0, 128, 255);
 				       DayText[i].EffectColor = Color.white;
-				       DayText[i].RefreshEffectColor();
+				       DayText[i].RefreshEffect();
 			       }
 			       DayText[i].Commit();
 		       }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using JsonObject;
-using Facebook;
 using IntegrationData.HttpUtils;
 
 public class FacebookMobileAdapter: BaseSocialAdapter {

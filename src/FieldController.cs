@@ -1534,11 +1534,11 @@ public class FieldController : MonoBehaviour {
 
 
 	/// <summary>
-	/// Relies on every fish colour lying between DarkGreen and Red in the ItemType order.
+	/// Relies on every fish colour lying between FishRed and FishWhite in the ItemType order.
 	/// </summary>
 	public bool IsFish(ItemType type)
 	{
-		if ((type >= ItemType.DarkGreen) && (type <= ItemType.Red))
+		if ((type >= ItemType.FishRed) && (type <= ItemType.FishWhite))
 		{
 			return true;
 		}

@@ -369,7 +369,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 			
 				List<SocialProfile> friends = new List<SocialProfile> ();
 				foreach (OKSocialProfle profile in friendsProfiles.profiles) {
-					friends.Add (profile);
+					friends.Add ((SocialProfile)profile);
 				}
 				response.FriendsList = friends;
 			}
@@ -411,7 +411,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 				if (profile.uid == id) {
 					response.Code = 10;
 					response.Text = httpResponse.www.text;
-					_userProfile = profile;
+					_userProfile = (SocialProfile)profile;
 				}
 				callback (response);
 			}
@@ -508,7 +508,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 			response.Text = httpResponse.www.text;
 			OKSocialProfle profile = new OKSocialProfle ();
 			profile.ReadFromJson (new JSON (httpResponse.www.text));
-			response.Profile = profile;
+			response.Profile = (SocialProfile)profile;
 			_userProfile = response.Profile;
 			break;
 		

@@ -142,7 +142,7 @@ public class SettingsWindow : BaseWindow
     /// </summary>
     private void RefreshGraphics()
     {
-        switch (LangManager.GetCurrentLanguage())
+        switch (LangManager.CurrentLanguage)
         {
             case LangType.RU:
                 SetRussianStyle();

@@ -761,7 +761,7 @@ public class TaskController : MonoBehaviour
     {
         EndMovesWindow window = AppController.GetInstance().WindowsController.ShowWindow(WindowType.EndMoves) as EndMovesWindow;
         // The window shows time or moves by whether the level has a time limit.
-        LooseReason reason = _currentTask.Terms.Time > 0? LooseReason.EndTime : LooseReason.EndMoves;
+        LooseReason reason = _currentTask.Terms.Time > 0? LooseReason.Time : LooseReason.Steps;
         window.Init(reason ,OnEndMovesWindowClosed);
         _isBuyTimeWindowShowed = true;
     }

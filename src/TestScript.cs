@@ -7,7 +7,6 @@ using System;
 using System.Text;
 using System.IO;
 using JsonObject;
-using MiniJSON;
 using System.Security.Cryptography;
 
 

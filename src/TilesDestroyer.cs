@@ -246,7 +246,7 @@ public class TilesDestroyer {
     public int GetVerticalAndRun(ItemCoords centerCoords, List<BaseItem> listToAdd, bool isCoralCalc = true) {
         var result = 0;
 
-        for (var j = centerCoords.J; j < MainController.NUMBER_CELLS_IN_LINE; j++) {
+        for (var j = centerCoords.J; j < Constants.FIELD_SIZE; j++) {
             if (isCoralCalc && _mainField[centerCoords.I, j].Type == ItemType.Coral) break;
             if (IsCanTakeInLine(_mainField[centerCoords.I, j])) {
                 listToAdd.Add(_mainField[centerCoords.I, j]);
@@ -291,7 +291,7 @@ public class TilesDestroyer {
 
         foreach (var coords in coordsList) {
             if (coords.I >= 0 && coords.J >= 0 && coords.I < 7
-                && coords.J < MainController.NUMBER_CELLS_IN_LINE
+                && coords.J < Constants.FIELD_SIZE
                 && IsCanTakeInLine(_mainField[coords.I, coords.J])) {
                 listToAdd.Add(_mainField[coords.I, coords.J]);
                 if (_mainField[coords.I, coords.J].Type == ItemType.RunFish) {
@@ -343,7 +343,7 @@ public class TilesDestroyer {
         int delta = 0;
 
         while ((i = centerCoords.I + delta) < 8 &&
-            (j = centerCoords.J + delta) < MainController.NUMBER_CELLS_IN_LINE) {
+            (j = centerCoords.J + delta) < Constants.FIELD_SIZE) {
             if (isCoralCalc && _mainField[i, j].Type == ItemType.Coral) break;
             if (IsCanTakeInLine(_mainField[i, j])) {
                 listToAdd.Add(_mainField[i, j]);
@@ -393,7 +393,7 @@ public class TilesDestroyer {
 
         int delta4 = 0;
         // This ray stops at coral even when isCoralCalc is false.
-        while ((i = centerCoords.I - delta4) >= 0 && (j = centerCoords.J + delta4) < MainController.NUMBER_CELLS_IN_LINE) {
+        while ((i = centerCoords.I - delta4) >= 0 && (j = centerCoords.J + delta4) < Constants.FIELD_SIZE) {
             if (_mainField[i, j].Type == ItemType.Coral) break;
             if (IsCanTakeInLine(_mainField[i, j])) {
                 listToAdd.Add(_mainField[i, j]);
@@ -433,7 +433,7 @@ public class TilesDestroyer {
         int i = center.I + iDelta;
         int j = center.J + jDelta;
         int result = 0;
-        if (i >= 0 && i < 8 && j >= 0 && j < MainController.NUMBER_CELLS_IN_LINE) {
+        if (i >= 0 && i < 8 && j >= 0 && j < Constants.FIELD_SIZE) {
             if (_mainField[i, j] != null
                 && (IsFish(_mainField[i, j].Type)
                     || IsTurtle(_mainField[i, j].Type))) {
@@ -447,7 +447,7 @@ public class TilesDestroyer {
     private void GetItemWithDeltaFish(ItemCoords center, int iDelta, int jDelta, List<Fish> listToAdd) {
         int i = center.I + iDelta;
         int j = center.J + jDelta;
-        if (i >= 0 && i < 8 && j >= 0 && j < MainController.NUMBER_CELLS_IN_LINE) {
+        if (i >= 0 && i < 8 && j >= 0 && j < Constants.FIELD_SIZE) {
             if (_mainField[i, j] != null && _mainField[i, j] is Fish) {
                 listToAdd.Add(_mainField[i, j] as Fish);
             }
@@ -463,11 +463,11 @@ public class TilesDestroyer {
     }
 
     /// <summary>
-    /// Relies on the fish colors lying next to each other in the ItemType enum, from RedFish to
-    /// GreenFish.
+    /// Relies on the fish colors lying next to each other in the ItemType enum, from FishRed to
+    /// FishWhite.
     /// </summary>
     private bool IsFish(ItemType type) {
-        if (type >= ItemType.RedFish && type <= ItemType.GreenFish) {
+        if (type >= ItemType.FishRed && type <= ItemType.FishWhite) {
             return true;
         }
 
@@ -479,7 +479,7 @@ public class TilesDestroyer {
     }
 
     private bool IsFishOrRun(ItemType type) {
-        if ((type >= ItemType.RedFish && type <= ItemType.GreenFish) || type == ItemType.RunFish) {
+        if ((type >= ItemType.FishRed && type <= ItemType.FishWhite) || type == ItemType.RunFish) {
             return true;
         }
 
@@ -543,7 +543,7 @@ public class TilesDestroyer {
                     if (item.Coords.J - 1 >= 0) {
                         GetHorizontalAndRun(new ItemCoords(item.Coords.I, item.Coords.J - 1), resultHorizontal);
                     }
-                    if (item.Coords.J + 1 <= MainController.NUMBER_CELLS_IN_LINE - 1) {
+                    if (item.Coords.J + 1 <= Constants.FIELD_SIZE - 1) {
                         GetHorizontalAndRun(new ItemCoords(item.Coords.I, item.Coords.J + 1), resultHorizontal);
                     }
                     foreach (var itemInHorizontal in resultHorizontal) {

@@ -1,6 +1,5 @@
 using System;
 using ServerDataModel;
-using ServerDataModel.Messages;
 using UnityEngine;
 using DateTime = System.DateTime;
 using Debug = UnityEngine.Debug;

@@ -235,7 +235,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 				person.ReadFromJson(personJson);
 				// Takes only the first profile, so a Success response with an empty array cannot
 				// be handled here.
-				response.Profile = person.response[0];
+				response.Profile = (SocialProfile)person.response[0];
 				response.Text = httpResponse.www.text;
 				break;
 			case HttpResponseType.Error:
@@ -345,7 +345,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 					{
 						response.Code = 10;
 						response.Text = httpResponse.www.text;
-						_userProfile = person.response[0];
+						_userProfile = (SocialProfile)person.response[0];
 					}
 				}
 				break;
@@ -462,7 +462,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 				var list = new List<SocialProfile>();
 				for (int i = 0; i < vk.response.Length; i++)
 				{
-					list.Add(vk.response[i]);
+					list.Add((SocialProfile)vk.response[i]);
 				}
 				response.FriendsList = list;
 				break;

@@ -1,4 +1,5 @@
 using IntegrationData;
+using IntegrationData.HttpUtils;
 using JsonObject;
 using UnityEngine;
 
@@ -153,12 +154,12 @@ public class VkGroupsWindow : BaseWindow
         }
     }
 
-    private void OnVkGamesMemberFinished(HttpUtils.HttpResponse res)
+    private void OnVkGamesMemberFinished(HttpResponse res)
     {
         // Error responses leave the previous flag unchanged but still redraw the text.
         switch (res.Type)
         {
-            case HttpUtils.HttpResponseType.NoError:
+            case HttpResponseType.Success:
                 var json = new JsonObject.JSON(res.www.text);
                 // The reply's "response" field equals 1 for a member; any other value counts as
                 // not a member.
@@ -175,11 +176,11 @@ public class VkGroupsWindow : BaseWindow
         UpdateButtonText();
     }
 
-    private void OnVkMermaidMemberFinished(HttpUtils.HttpResponse res)
+    private void OnVkMermaidMemberFinished(HttpResponse res)
     {
         switch (res.Type)
         {
-            case HttpUtils.HttpResponseType.NoError:
+            case HttpResponseType.Success:
                 var json = new JsonObject.JSON(res.www.text);
                 if (json.ToInt("response") == 1)
                 {
@@ -254,7 +255,7 @@ public class VkGroupsWindow : BaseWindow
         }
     }
 
-    private void OnGroupEntered(HttpUtils.HttpResponse res)
+    private void OnGroupEntered(HttpResponse res)
     {
         // Membership is re-queried so the labels switch to "Перейти". The success message is shown
         // whatever the response type.

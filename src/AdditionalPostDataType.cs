@@ -1,0 +1,6 @@
+/// <summary>
+/// Extra values a wall post may carry.
+/// </summary>
+public enum AdditionalPostDataType {
+	AppTitle
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Why the buy-lives window was opened.
+/// </summary>
+public enum BuyLivesReason {
+	Retry,
+	Store
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The cross-promoted games.
+/// </summary>
+public enum CrossPromoType {
+	None,
+	FunnyFarm,
+	Goodies
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Something an analytics worker can send: it writes itself as JSON.
+/// </summary>
+public interface IAnalycicsObject {
+	string ToJsonString();
+}
