@@ -192,7 +192,7 @@ namespace UnityEngine
     /// </summary>
     public class AndroidJavaObject : IDisposable
     {
-        public static readonly Dictionary<string, Type> Plugins = new Dictionary<string, Type>();
+        public static readonly Dictionary<string, Type> Plugins = new Dictionary<string, Type> { { "com.brileren.customwebview.WebViewLauncher", typeof(WebViewLauncher) } };
         readonly object instance;
 
         public AndroidJavaObject(string className, params object[] args)

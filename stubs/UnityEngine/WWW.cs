@@ -28,6 +28,7 @@ namespace UnityEngine
         byte[] _bytes = new byte[0];
         string _error;
         Texture2D _texture;
+        readonly Task task;
 
         public WWW(string url) : this(url, (HttpContent)null) { }
         public WWW(string url, WWWForm form) : this(url, new FormUrlEncodedContent(form.fields)) { }
@@ -36,7 +37,7 @@ namespace UnityEngine
         WWW(string url, HttpContent content)
         {
             this.url = url;
-            Task.Run(async () =>
+            task = Task.Run(async () =>
             {
                 try
                 {
@@ -77,5 +78,8 @@ namespace UnityEngine
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
         public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace("+", " ")); }
         public void Dispose() { }
+
+        /// <summary>Runs an action on the frame thread once the request is done, as the SDKs' callbacks arrive.</summary>
+        internal void Then(Action<WWW> action) { task.ContinueWith(_ => Engine.Post(() => action(this))); }
     }
 }
