@@ -21,6 +21,12 @@ namespace UnityEngine
         static AsyncOperation pendingOperation;
         internal static bool buildingAsset;
 
+        /// <summary>
+        /// The game's own leaf components (labels, say) that its scenes and prefabs carry wherever a field names
+        /// them; the host lists them, and they get blank placeholders as engine components do.
+        /// </summary>
+        public static readonly HashSet<Type> PlaceholderTypes = new HashSet<Type>();
+
         /// <summary>Frames run so far.</summary>
         public static int frameCount { get; private set; }
 
@@ -236,11 +242,12 @@ namespace UnityEngine
             pendingOperation = null;
             foreach (GameObject g in objects.Where(g => g && !g.isAsset && g.transform.parent == null && !g.keepOnLoad).ToList())
                 DestroyNow(g);
+            bool first = Application.loadedLevelName == null;
             Application.loadedLevelName = name;
             Application.loadedLevel = sceneNames.IndexOf(name);
             Build(scenes[name]);
             if (op != null) op.isDone = true;
-            Broadcast("OnLevelWasLoaded", Application.loadedLevel);
+            if (!first) Broadcast("OnLevelWasLoaded", Application.loadedLevel);
         }
 
         /// <summary>
@@ -270,6 +277,7 @@ namespace UnityEngine
         /// <summary>
         /// Gives each serialized field that Unity would fill a value: an engine-object field a blank child
         /// of that name carrying that component, arrays of the given length (else empty), strings "".
+        /// A tk2d button is a blank button: its collider and its sprite.
         /// </summary>
         public static void FillPlaceholders(Component c, IDictionary<string, int> lengths)
         {
@@ -307,14 +315,23 @@ namespace UnityEngine
 
         static object Placeholder(Component owner, string name, Type type)
         {
-            if (type == typeof(GameObject) || IsEngineComponent(type))
+            if (type == typeof(GameObject) || IsEngineComponent(type) || PlaceholderTypes.Contains(type))
             {
                 GameObject child = new GameObject(name);
                 child.isAsset = owner.gameObject.isAsset;
                 child.transform.parent = owner.transform;
                 if (type == typeof(GameObject)) return child;
                 if (type == typeof(Transform)) return child.transform;
-                return child.AddComponent(type);
+                Component made = child.AddComponent(type);
+                FillPlaceholders(made, new Dictionary<string, int>());
+                if (made is tk2dUIItem)
+                {
+                    child.AddComponent<BoxCollider>();
+                    GameObject sprite = new GameObject("Sprite") { isAsset = child.isAsset };
+                    sprite.transform.parent = child.transform;
+                    sprite.AddComponent<tk2dSprite>();
+                }
+                return made;
             }
             if (type.IsValueType || typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);

@@ -59,6 +59,11 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectOfType(typeof(T)) as T; }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().Where(c => c).ToArray();
+        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

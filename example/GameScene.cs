@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>The board scene.</summary>
+public static class GameScene
+{
+    public static void Build()
+    {
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game as the host starts it: its scenes, its servers, a fresh save folder.</summary>
+public abstract class PlayerWorld : IDisposable
+{
+    protected readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+    protected Player Host;
+
+    protected PlayerWorld() { Start(); }
+
+    /// <summary>Starts the game, or starts it again as after the player closed it.</summary>
+    protected void Start()
+    {
+        Host?.Dispose();
+        typeof(PlayerPrefs).GetField("values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        Host = new Player(Folder);
+        Assert.True(Player.RunUntil(() => Application.loadedLevelName == "menu", 15f));
+        Player.Run(1.2f);
+    }
+
+    protected static string Label(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<TextMesh>().Last(t => t.name == name).text;
+    }
+
+    protected static string[] Windows()
+    {
+        return UnityEngine.Object.FindObjectsOfType<BaseWindow>().Select(w => w.GetType().Name).ToArray();
+    }
+
+    protected void Do(params string[] commands)
+    {
+        foreach (string c in commands) { Assert.True(Host.Command(c), c); Player.Run(0.3f); }
+    }
+
+    public void Dispose() { Host.Dispose(); }
+}
+
+public class StartTests : PlayerWorld
+{
+    [Fact]
+    public void PreloaderLeadsToTheMenuWithTheNewPlayersLabels()
+    {
+        Assert.Equal("menu", Application.loadedLevelName);
+        Assert.Equal("5", Label("livesCount"));
+        Assert.Equal("1500", Label("candiesCount"));
+        Assert.Equal("1", Label("PlayerLevelLabel"));
+        Assert.Empty(Windows());
+    }
+}
