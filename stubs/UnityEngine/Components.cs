@@ -135,8 +135,10 @@ namespace UnityEngine
         public void RecalculateNormals() { }
     }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public class MeshFilter : Component { public Mesh mesh { get; set; } = new Mesh(); }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component
     {
         public string text { get; set; } = "";

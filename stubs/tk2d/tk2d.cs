@@ -5,6 +5,7 @@ using UnityEngine;
 
 public class tk2dSpriteCollectionData : UnityEngine.Object { }
 
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dBaseSprite : MonoBehaviour
 {
     public string spriteName;
