@@ -91,10 +91,11 @@ public class Player : IDisposable
         return true;
     }
 
-    static BaseItem[,] Field()
+    /// <summary>The board's tiles, [column, row], or its back field of jars.</summary>
+    static BaseItem[,] Field(string name = "_mainField")
     {
         FieldController fc = UnityEngine.Object.FindObjectOfType<FieldController>();
-        return fc == null ? null : (BaseItem[,])typeof(FieldController).GetField("_mainField", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fc);
+        return fc == null ? null : (BaseItem[,])typeof(FieldController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fc);
     }
 
     /// <summary>What the screen shows: the open windows, the visible labels and buttons, and the board.</summary>
@@ -108,12 +109,14 @@ public class Player : IDisposable
             s.AppendLine("  " + t.name + ": " + t.text.Replace("\n", " "));
         string[] buttons = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Where(b => b.HasListeners).Select(ButtonLabel).ToArray();
         if (buttons.Length > 0) s.AppendLine("Buttons: " + string.Join(", ", buttons));
-        BaseItem[,] field = Field();
+        BaseItem[,] field = Field(), back = Field("_backField");
         if (field != null)
             for (int row = 0; row < field.GetLength(1); row++)
             {
                 s.Append("  ");
                 for (int col = 0; col < field.GetLength(0); col++) s.Append(Letter(field[col, row]));
+                s.Append("   ");
+                for (int col = 0; col < back.GetLength(0); col++) s.Append(back[col, row] is Jar ? 'J' : '.');
                 s.AppendLine();
             }
         return s.ToString();
