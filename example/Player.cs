@@ -69,7 +69,7 @@ public class Player : IDisposable
     /// <summary>Presses the newest visible button of that name (or the button inside the object of that name), the one on top.</summary>
     public bool Tap(string name)
     {
-        tk2dUIItem item = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name || Path(t).EndsWith("/" + name))
+        tk2dUIItem item = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name || Path(t) == name || Path(t).EndsWith("/" + name))
             .Select(t => t.GetComponentInChildren<tk2dUIItem>()).LastOrDefault(i => i != null && i.HasListeners);
         if (item == null) { Console.WriteLine("No button \"" + name + "\" on the screen."); return false; }
         item.Press();

@@ -16,6 +16,7 @@ public abstract class PlayerWorld : IDisposable
     protected void Start()
     {
         Host?.Dispose();
+        typeof(MenuGUIController).GetField("firstLaunch", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
         typeof(PlayerPrefs).GetField("values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         Host = new Player(Folder);
         Assert.True(Player.RunUntil(() => Application.loadedLevelName == "menu", 15f));

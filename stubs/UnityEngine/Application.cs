@@ -32,7 +32,7 @@ namespace UnityEngine
         public static int loadedLevel { get; internal set; } = -1;
 
         /// <summary>True once the game has called Quit.</summary>
-        public static bool hasQuit { get; private set; }
+        public static bool hasQuit { get; internal set; }
 
         public static void LoadLevel(string name) { Engine.RequestLoad(name, null); }
         public static void LoadLevel(int index) { Engine.RequestLoad(Engine.SceneName(index), null); }

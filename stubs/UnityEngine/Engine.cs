@@ -47,6 +47,7 @@ namespace UnityEngine
             pendingOperation = null;
             Application.loadedLevelName = null;
             Application.loadedLevel = -1;
+            Application.hasQuit = false;
             Time.time = 0f;
             Input.Clear();
         }
