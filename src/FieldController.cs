@@ -122,6 +122,7 @@ public class FieldController : MonoBehaviour {
 
 		SoundManager.PlaySound(SoundType.LevelStart);
 
+		SendStartLevelAnalytics(levelData);
 		UserDataHolder.IncreaseAttemtps();
 
 		_turtlesMaxOnField = levelData.MaxTurtles;

@@ -76,3 +76,32 @@ public class MenuJobsTests : PlayerWorld
         finally { File.Delete(old); }
     }
 }
+
+public class BackgroundJobsTests : PlayerWorld
+{
+    static bool Daytime(System.DateTime t) { return t.Hour >= 9 && t.Hour < 21; }
+
+    [Fact]
+    public void PauseSchedulesTheDaytimeRemindersAndResumeCancelsThem()
+    {
+        Do("tap PlayButton", "wait 1", "pause");
+        var scheduled = LocalNotificationManager.Scheduled;
+        Assert.All(scheduled, n => Assert.True(Daytime(n.Due)));
+        Assert.Equal(Daytime(System.DateTime.Now.AddMinutes(30)), scheduled.Any(n => n.Message.Contains("lives are restored")));
+        Assert.Equal(Daytime(System.DateTime.Now.AddMinutes(30).AddDays(1)), scheduled.Any(n => !n.Message.Contains("lives are restored")));
+        Do("resume");
+        Assert.Empty(LocalNotificationManager.Scheduled);
+    }
+
+    [Fact]
+    public void StartUpAndLevelStartEventsReachTheTrackerWithTheDeviceFields()
+    {
+        Do("tap PlayButton", "wait 1");
+        Player.RunUntil(() => Host.Web.Events.Count >= 3, 5f);
+        Assert.Contains(Host.Web.Events, e => e.Contains("\"event\":\"run\""));
+        string start = Host.Web.Events.Single(e => e.Contains("\"event\":\"new game\""));
+        Assert.Contains("\"device_model\":\"Stand-in device\"", start);
+        Assert.Contains("\"balance_attempts\":4", start);
+        Assert.Contains("\"event_id\":\"2.4\"", start);
+    }
+}
