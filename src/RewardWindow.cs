@@ -22,7 +22,9 @@ public class RewardWindow : BaseWindow {
 	public void Init(WheelRewards reward, int count = 0)
 	{
 		_reward = reward;
-		UserDataHolder.AddWheelReward(reward);
+		// Coins come from a purchase or an ad, not from the wheel, so they leave today's spin alone.
+		if (reward != WheelRewards.Coins)
+			UserDataHolder.AddWheelReward(reward);
 		switch(reward)
 		{
 			case WheelRewards.Heart1:

@@ -200,8 +200,16 @@ namespace UnityEngine
 
         public void SetParent(Transform p) { parent = p; }
         public void Translate(Vector3 translation) { localPosition += translation; }
-        public void Rotate(float x, float y, float z) { eulerAngles += new Vector3(x, y, z); }
-        public void Rotate(Vector3 axis, float angle) { eulerAngles += axis * angle; }
+        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), 1f); }
+
+        /// <summary>Turns the object; the angles stay in [0, 360), as Unity reports them.</summary>
+        public void Rotate(Vector3 axis, float angle)
+        {
+            Vector3 e = eulerAngles + axis * angle;
+            eulerAngles = new Vector3(Wrap(e.x), Wrap(e.y), Wrap(e.z));
+        }
+
+        static float Wrap(float degrees) { degrees %= 360f; return degrees < 0 ? degrees + 360f : degrees; }
 
         public Transform Find(string name)
         {
