@@ -79,6 +79,11 @@ public static class GameScene
         bonuses.TutorialController = tutorials;
         bonuses.Hoop = Add<Hoop>("Hoop", fieldParent);
         bonuses.Hoop.FieldController = field;
+        bonuses.Hoop.Animator = bonuses.Hoop.gameObject.AddComponent<Animator>();
+        bonuses.Hoop.Animator.Events["isPlayed"] = new List<KeyValuePair<float, string>>
+        {
+            new KeyValuePair<float, string>(0.5f, "OnUseAnimation"), new KeyValuePair<float, string>(1.5f, "OnAnimationEnds")
+        };
         bonuses.Dolphin = Add<Dolphin>("Dolphin", fieldParent);
         bonuses.Dolphin.FieldController = field;
         field.Tornado = Add<Tornado>("Tornado", fieldParent);

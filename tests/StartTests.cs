@@ -38,7 +38,7 @@ public abstract class PlayerWorld : IDisposable
         foreach (string c in commands) { Assert.True(Host.Command(c), c); Player.Run(0.3f); }
     }
 
-    public void Dispose() { Host.Dispose(); }
+    public virtual void Dispose() { Host.Dispose(); }
 }
 
 public class StartTests : PlayerWorld

@@ -140,12 +140,12 @@ namespace UnityEngine
 
         public static Object Load(string path)
         {
-            if (loaded.TryGetValue(path, out Object cached) && cached) return cached;
+            if (loaded.TryGetValue(root + path, out Object cached) && cached) return cached;
             string file = new[] { ".json", ".txt", ".bytes" }.Select(ext => Path.Combine(root, path + ext)).FirstOrDefault(File.Exists);
             if (file == null) return null;
             string text = File.ReadAllText(file);
             Object asset = path.StartsWith("Windows/") ? View.Build(Path.GetFileName(path), text) : new TextAsset { text = text, name = Path.GetFileName(path) };
-            loaded[path] = asset;
+            loaded[root + path] = asset;
             return asset;
         }
 

@@ -39,11 +39,22 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        /// <summary>
+        /// The animation events of the clips a trigger starts: after the given seconds the method of that name is
+        /// called on this object, as Unity's clips do. The scene sets them; with none, a trigger only records.
+        /// </summary>
+        public readonly Dictionary<string, List<KeyValuePair<float, string>>> Events = new Dictionary<string, List<KeyValuePair<float, string>>>();
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && (bool)v; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) ? (int)v : 0; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetTrigger(string name) { parameters[name] = true; }
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            if (Events.TryGetValue(name, out List<KeyValuePair<float, string>> events))
+                foreach (KeyValuePair<float, string> e in events) Engine.After(e.Key, () => { if (this) gameObject.SendMessage(e.Value); });
+        }
     }
 
     public class ParticleSystem : Component

@@ -16,6 +16,7 @@ namespace UnityEngine
         static readonly List<string> sceneNames = new List<string>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly List<Action> mainThreadQueue = new List<Action>();
+        static readonly List<KeyValuePair<float, Action>> timed = new List<KeyValuePair<float, Action>>();
         static List<Component> deferred;
         static string pendingScene;
         static AsyncOperation pendingOperation;
@@ -43,6 +44,7 @@ namespace UnityEngine
             foreach (GameObject g in objects.ToList()) DestroyNow(g);
             objects.Clear();
             destroyQueue.Clear();
+            timed.Clear();
             pendingScene = null;
             pendingOperation = null;
             Application.loadedLevelName = null;
@@ -59,6 +61,7 @@ namespace UnityEngine
             Time.deltaTime = dt;
             Time.time += dt;
             RunMainThreadQueue();
+            foreach (KeyValuePair<float, Action> due in timed.Where(t => t.Key <= Time.time).ToList()) { timed.Remove(due); due.Value(); }
             foreach (MonoBehaviour mb in Behaviours().Where(b => !b.started).ToList())
                 if (mb && mb.isActiveAndEnabled && !mb.started) { mb.started = true; Send(mb, "Start"); }
             foreach (MonoBehaviour mb in Behaviours().Where(b => b.started).ToList())
@@ -77,6 +80,9 @@ namespace UnityEngine
         {
             for (int n = (int)Math.Ceiling(seconds / dt - 1e-3); n > 0; n--) Step(dt);
         }
+
+        /// <summary>Runs an action at the start of the first frame after the given game time.</summary>
+        internal static void After(float seconds, Action action) { timed.Add(new KeyValuePair<float, Action>(Time.time + seconds, action)); }
 
         /// <summary>Runs an action on the frame thread at the start of the next frame.</summary>
         public static void Post(Action action) { lock (mainThreadQueue) mainThreadQueue.Add(action); }

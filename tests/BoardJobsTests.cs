@@ -1,0 +1,129 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class BoardJobsTests : BoardWorld
+{
+    // No line and no move but those the tests make.
+    static readonly string[] Plain = {
+        "rrbrpoyg",
+        "gbrpoygb",
+        "bypoygbp",
+        "ypoygbpo",
+        "poygbpoy",
+        "oygbpoyg",
+        "ygbpoygb",
+        "gbpoygbp" };
+
+    static string Row(int row) { return new string(Enumerable.Range(0, 8).Select(c => Field[c, row] is Fish f ? "RGBYPOW"[f.Type == ItemType.RunFish ? 0 : f.Type - ItemType.FishRed] : '#').ToArray()); }
+    static int Specials(FigureType type) { return Field.Cast<BaseItem>().Count(i => i is Fish f && f.GetSuperType() == type); }
+
+    [Fact]
+    public void PlaySpendsALifeAndBuildsTheBoardWithItsGoals()
+    {
+        string[] rows = (string[])Plain.Clone();
+        rows[7] = "HbpoygbH";
+        Play(rows, new[] { "........", "........", "........", ".J....J.", "........", "........", "........", "........" }, moves: 17, tasks: "{\"jar\":2}");
+        Assert.Equal(4, UserDataHolder.GetLives());
+        Assert.Equal("RRBRPOYG", Row(0));
+        Assert.Equal(ItemType.Hole, Field[0, 7].Type);
+        BaseItem[,] back = (BaseItem[,])typeof(FieldController).GetField("_backField", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Controller);
+        Assert.True(back[1, 3] is Jar && back[6, 3] is Jar && back[0, 0] == null);
+        Assert.Equal(17, Moves);
+        Assert.Equal("2", Label("taskText"));
+    }
+
+    [Fact]
+    public void ALineClearsAndScoresWhileOtherSwapsCostNothing()
+    {
+        Play(Plain);
+        Swap(0, 0, 2, 0);
+        Swap(4, 0, 5, 0);
+        Assert.Equal("RRBRPOYG", Row(0));
+        Assert.Equal(25, Moves);
+        Assert.Equal(0, Points);
+        Swap(2, 0, 3, 0);
+        Assert.Equal(24, Moves);
+        Assert.True(Points >= 15 && Points % 5 == 0);
+        Assert.NotEqual("RRRBPOYG", Row(0));
+        Assert.DoesNotContain(Field.Cast<BaseItem>(), i => i == null);
+    }
+
+    static readonly string[] NoMove = {
+        "rgbyrgby", "byrgbyrg", "rgbyrgby", "byrgbyrg", "rgbyrgby", "byrgbyrg", "rgbyrgby", "byrgbyrg" };
+
+    [Theory]
+    [InlineData("rrbrpoyg", "gbrpoygb", "bypoygbp", 2, 0, 2, 1, FigureType.LongHorizontal)]
+    [InlineData("rrbrrpoy", "gbrpoygb", "bypoygbp", 2, 0, 2, 1, FigureType.SuperLong)]
+    [InlineData("rrbrpoyg", "gbrpoygb", "bgrpoygb", 2, 0, 3, 0, FigureType.Cross)]
+    public void FourFiveAndCrossingLinesMakeTheirSpecials(string row0, string row1, string row2, int col, int row, int toCol, int toRow, FigureType made)
+    {
+        string[] rows = (string[])Plain.Clone();
+        rows[0] = row0; rows[1] = row1; rows[2] = row2;
+        Play(rows);
+        Swap(col, row, toCol, toRow);
+        Assert.Equal(1, Specials(made));
+    }
+
+    [Fact]
+    public void SpecialsBlastTheirRowAColourOrBothWhenHitOrSwappedTogether()
+    {
+        Play(Plain);
+        At(0, 0).ChangeSuperType(FigureType.LongHorizontal);
+        Swap(2, 0, 3, 0);
+        Assert.True(Points >= 8 * 5, "the row special clears its row: " + Points);
+
+        int before = Points;
+        At(3, 4).ChangeSuperType(FigureType.LongHorizontal);
+        At(3, 5).ChangeSuperType(FigureType.LongVertical);
+        Swap(3, 4, 3, 5);
+        Assert.True(Points - before >= 15 * 5, "two lines blast a row and a column: " + (Points - before));
+
+        before = Points;
+        At(5, 5).ChangeSuperType(FigureType.SuperLong);
+        ItemType colour = Field[5, 6].Type;
+        int sameColour = Field.Cast<BaseItem>().Count(i => i.Type == colour);
+        Swap(5, 5, 5, 6);
+        Assert.True(Points - before >= sameColour * 5, "the super fish clears the colour: " + (Points - before));
+    }
+
+    [Fact]
+    public void ABoardWithNoMoveIsShuffledAndAnIdleBoardHints()
+    {
+        Play(NoMove);
+        Assert.True(Player.RunUntil(() => Enumerable.Range(0, 8).Any(r => Row(r) != NoMove[r].ToUpper()), 10f));
+        Assert.True(Player.RunUntil(() => Field.Cast<BaseItem>().Any(i => i is SelectableItem s && Jumping(s)), 10f));
+    }
+
+    static bool Jumping(SelectableItem item)
+    {
+        return (bool)typeof(SelectableItem).GetField("_isJumpAnimationPlayed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(item);
+    }
+
+    [Fact]
+    public void BoostersAreUsedWhenOwnedAndSoldForAHundredCoinsWhenNot()
+    {
+        Play(Plain);
+        Do("tap HoopButton");
+        Assert.True(Player.RunUntil(() => Points > 0 && !Locked, 10f));
+        Assert.Equal(4, UserDataHolder.GetBonus(BonusTypes.Hoop));
+        Assert.Equal("4", Label("HoopQuantity"));
+        int before = Points;
+        Do("tap DolphinButton");
+        Assert.True(Player.RunUntil(() => Points > before && !Locked, 10f));
+        Assert.Equal(4, UserDataHolder.GetBonus(BonusTypes.Dolphin));
+        string[] rows = Enumerable.Range(0, 8).Select(Row).ToArray();
+        Do("tap TornadoButton");
+        Assert.True(Player.RunUntil(() => !Enumerable.Range(0, 8).Select(Row).SequenceEqual(rows) && !Locked, 10f));
+        Assert.Equal(4, UserDataHolder.GetBonus(BonusTypes.Tornado));
+        Assert.Equal(25, Moves);
+
+        for (int i = 0; i < 4; i++) { Do("tap TornadoButton"); Player.RunUntil(() => !Locked, 10f); Player.Run(2.5f); }
+        Assert.Equal(0, UserDataHolder.GetBonus(BonusTypes.Tornado));
+        Do("tap TornadoButton");
+        Assert.Equal(new[] { "BuyBonusIngameWindow" }, Windows());
+        Do("tap BuyButton");
+        Assert.Equal(1400, UserDataHolder.GetCoins());
+        Assert.Equal(1, UserDataHolder.GetBonus(BonusTypes.Tornado));
+    }
+}
