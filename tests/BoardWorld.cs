@@ -45,6 +45,32 @@ public abstract class BoardWorld : PlayerWorld
         Player.Run(0.5f);
     }
 
+    /// <summary>A swap that makes a line on the board as it stands, found as a player would look for one.</summary>
+    protected static int[] FindSwap()
+    {
+        for (int col = 0; col < 8; col++)
+            for (int row = 0; row < 8; row++)
+                foreach (int[] d in new[] { new[] { 1, 0 }, new[] { 0, 1 } })
+                {
+                    int toCol = col + d[0], toRow = row + d[1];
+                    if (toCol > 7 || toRow > 7 || !(Field[col, row] is Fish) || !(Field[toCol, toRow] is Fish)) continue;
+                    ItemType[,] grid = new ItemType[8, 8];
+                    for (int c = 0; c < 8; c++) for (int r = 0; r < 8; r++) grid[c, r] = Field[c, r].Type;
+                    (grid[col, row], grid[toCol, toRow]) = (grid[toCol, toRow], grid[col, row]);
+                    if (HasLine(grid)) return new[] { col, row, toCol, toRow };
+                }
+        return null;
+    }
+
+    static bool HasLine(ItemType[,] g)
+    {
+        for (int a = 0; a < 8; a++)
+            for (int b = 0; b < 6; b++)
+                if (g[a, b] >= ItemType.FishRed && g[a, b] <= ItemType.FishWhite && g[a, b] == g[a, b + 1] && g[a, b] == g[a, b + 2]
+                    || g[b, a] >= ItemType.FishRed && g[b, a] <= ItemType.FishWhite && g[b, a] == g[b + 1, a] && g[b, a] == g[b + 2, a]) return true;
+        return false;
+    }
+
     protected static int Points { get { return int.Parse(Label("PointsText")); } }
     protected static int Moves { get { return int.Parse(Label("StepsText")); } }
     protected static Fish At(int col, int row) { return Field[col, row] as Fish; }
