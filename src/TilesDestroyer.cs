@@ -271,8 +271,7 @@ public class TilesDestroyer {
     }
 
     /// <summary>
-    /// The 3x3 block around c, including c itself. Rows are limited to 0 to 6 here, not 0 to 7 as
-    /// in the other scans.
+    /// The 3x3 block around c, including c itself.
     /// </summary>
     public int GetAroundAndRun(ItemCoords c, List<BaseItem> listToAdd) {
         int result = 0;
@@ -290,7 +289,7 @@ public class TilesDestroyer {
         };
 
         foreach (var coords in coordsList) {
-            if (coords.I >= 0 && coords.J >= 0 && coords.I < 7
+            if (coords.I >= 0 && coords.J >= 0 && coords.I < Constants.FIELD_SIZE
                 && coords.J < Constants.FIELD_SIZE
                 && IsCanTakeInLine(_mainField[coords.I, coords.J])) {
                 listToAdd.Add(_mainField[coords.I, coords.J]);
@@ -557,7 +556,7 @@ public class TilesDestroyer {
                     if (item.Coords.I - 1 >= 0) {
                         GetVerticalAndRun(new ItemCoords(item.Coords.I - 1, item.Coords.J), resultVertical);
                     }
-                    if (item.Coords.I + 1 <= 6) {
+                    if (item.Coords.I + 1 <= Constants.FIELD_SIZE - 1) {
                         GetVerticalAndRun(new ItemCoords(item.Coords.I + 1, item.Coords.J), resultVertical);
                     }
                     foreach (var itemInVertical in resultVertical) {

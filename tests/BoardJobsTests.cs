@@ -126,4 +126,21 @@ public class BoardJobsTests : BoardWorld
         Assert.Equal(1400, UserDataHolder.GetCoins());
         Assert.Equal(1, UserDataHolder.GetBonus(BonusTypes.Tornado));
     }
+
+    [Theory]
+    [InlineData("poygrbrr", 6, 0, FigureType.Cross, 6, 0, FigureType.Cross, 5, 0, 4, 0, ".......J", 1)]
+    [InlineData("rrbrpoyg", 6, 3, FigureType.Cross, 6, 4, FigureType.LongVertical, 6, 3, 6, 4, ".......J", 7)]
+    public void BlastsOnTheSeventhColumnReachTheLast(string row0, int col1, int row1, FigureType type1, int col2, int row2, FigureType type2,
+        int col, int row, int toCol, int toRow, string jarRow, int jarAt)
+    {
+        string[] rows = { row0, "gbrpoygb", "bypoygbp", "ypoygbpo", "poygbpoy", "oygbpoyg", "ygbpoygb", "ggpgygbp" };
+        string[] back = Enumerable.Repeat("........", 8).ToArray();
+        back[jarAt] = jarRow;
+        Play(rows, back);
+        Player.Run(1f);
+        At(col1, row1).ChangeSuperType(type1);
+        At(col2, row2).ChangeSuperType(type2);
+        Host.Swap(col, row, toCol, toRow);
+        Assert.True(Player.RunUntil(() => Windows().Contains("BonusGameWindow"), 8f), "the jar in the last column stays");
+    }
 }
