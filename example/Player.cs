@@ -12,16 +12,20 @@ using UnityEngine;
 public class Player : IDisposable
 {
     public const string TrackerUrl = "http://tracker.example/";
-    public readonly Servers.GameServer Game = new Servers.GameServer();
+    public readonly Servers.GameServer Game;
     public readonly Servers.SocialWebServer Web;
+    readonly bool ownServers;
 
-    public Player(string dataFolder)
+    /// <summary>Starts the game; the outside servers are started too unless running ones are given, as they outlive a restart.</summary>
+    public Player(string dataFolder, Servers.GameServer game = null, Servers.SocialWebServer web = null)
     {
         Application.persistentDataPath = dataFolder;
         Directory.CreateDirectory(dataFolder);
-        Web = new Servers.SocialWebServer(Game.Port);
+        ownServers = game == null;
+        Game = game ?? new Servers.GameServer();
+        Web = web ?? new Servers.SocialWebServer(Game.Port);
         Web.Route(TrackerUrl);
-        Web.SeedProgress(Game);
+        if (ownServers) Web.SeedProgress(Game);
         Engine.Reset();
         Scenes.Register();
         Application.LoadLevel("preloader");
@@ -152,6 +156,7 @@ public class Player : IDisposable
     public void Dispose()
     {
         Engine.Reset();
+        if (!ownServers) return;
         Web.Dispose();
         Game.Dispose();
     }

@@ -35,13 +35,13 @@ public class FacebookMobileAdapter: BaseSocialAdapter {
 
     private void LoginOrCheckTonken(Action<LoginResponse> callback) {
         BaseAuthData data = LoadLoginData();
-        // With no saved session and FB already logged in, nothing happens and the callback is
-        // never called.
+        // With no saved session and FB already logged in, the SDK's token is checked as after a
+        // fresh login.
         if (data == null) {
             if(!FB.IsLoggedIn) {
                 FacebookLogin(callback);
             } else {
-                
+                GetTokenCallback(FB.AccessToken, callback);
             }
         } else {
             //check token 

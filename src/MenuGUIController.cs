@@ -368,6 +368,8 @@ public class MenuGUIController : PreloaderController {
     private void OnLoginFinished(LoginResponse response) {
         _windowsController.EnableShadow(false);
         Indicator.SetActive(false);
+        RefreshFacebookButton();
+        FindObjectOfType<FriendPanel>().RefreshPanel();
     }
 
     public void RefreshFacebookButton() {

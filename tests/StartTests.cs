@@ -9,8 +9,17 @@ public abstract class PlayerWorld : IDisposable
 {
     protected readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
     protected Player Host;
+    readonly Servers.GameServer game = new Servers.GameServer();
+    readonly Servers.SocialWebServer web;
 
-    protected PlayerWorld() { Start(); }
+    /// <summary>A new device: no network's SDK remembers a sign-in.</summary>
+    protected PlayerWorld()
+    {
+        web = new Servers.SocialWebServer(game.Port);
+        web.SeedProgress(game);
+        FB.Logout();
+        Start();
+    }
 
     /// <summary>Starts the game, or starts it again as after the player closed it.</summary>
     protected void Start()
@@ -18,7 +27,7 @@ public abstract class PlayerWorld : IDisposable
         Host?.Dispose();
         typeof(MenuGUIController).GetField("firstLaunch", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
         typeof(PlayerPrefs).GetField("values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-        Host = new Player(Folder);
+        Host = new Player(Folder, game, web);
         Assert.True(Player.RunUntil(() => Application.loadedLevelName == "menu", 15f));
         Player.Run(1.2f);
     }
@@ -38,7 +47,12 @@ public abstract class PlayerWorld : IDisposable
         foreach (string c in commands) { Assert.True(Host.Command(c), c); Player.Run(0.3f); }
     }
 
-    public virtual void Dispose() { Host.Dispose(); }
+    public virtual void Dispose()
+    {
+        Host.Dispose();
+        web.Dispose();
+        game.Dispose();
+    }
 }
 
 public class StartTests : PlayerWorld

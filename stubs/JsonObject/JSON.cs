@@ -1,5 +1,6 @@
 // Stand-in for the JsonObject.JSON library: a JSON object whose fields are a dictionary, parsed and written with
-// System.Text.Json. A missing key reads as the default, an empty JSON or an empty array.
+// System.Text.Json. A missing key reads as the default, an empty JSON or an empty array; a root that is not an
+// object reads as an object with no fields.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,7 +31,7 @@ namespace JsonObject
             set
             {
                 using JsonDocument doc = JsonDocument.Parse(string.IsNullOrEmpty(value) ? "{}" : value);
-                fields = ((JSON)Read(doc.RootElement)).fields;
+                fields = Read(doc.RootElement) is JSON json ? json.fields : new Dictionary<string, object>();
             }
         }
 

@@ -1,0 +1,114 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SocialJobsTests : PlayerWorld
+{
+    static bool LoginButtonShown { get { return Object.FindObjectsOfType<tk2dUIItem>().Any(b => b.name == "FacebookButton"); } }
+
+    void LogIn(params string[] taps)
+    {
+        Do(taps);
+        Assert.True(Player.RunUntil(() => !LoginButtonShown, 15f), "the login button stays");
+        Player.Run(1f);
+    }
+
+    [Theory]
+    [InlineData(SocialNetworkType.Facebook, "FB")]
+    [InlineData(SocialNetworkType.VK, "VK")]
+    [InlineData(SocialNetworkType.OK, "OK")]
+    public void LoginLoadsTheFriendsSyncsAndKeepsTheSession(SocialNetworkType network, string key)
+    {
+        if (network == SocialNetworkType.Facebook) LogIn("tap FacebookButton");
+        else
+        {
+            Do("tap LanguageButton1", "tap FacebookButton");
+            Assert.Equal(new[] { "AuthWindow" }, Windows());
+            LogIn("tap " + key + "Button");
+        }
+        Assert.Equal(network, AppController.GetInstance().SocialWorker.GetCurrentType());
+        Assert.Contains("authentication/start", Host.Game.Requests);
+        Assert.Equal(new[] { "1", "2" }, Object.FindObjectsOfType<TextMesh>().Where(t => t.name == "LevelNumber" && t.text != "").Select(t => t.text).ToArray());
+        Assert.True(PlayerPrefs.HasKey(key));
+        Assert.Equal(network, PlayerPrefsSaver.ReadSocialData().Type);
+    }
+
+    [Fact]
+    public void ALoginTheNetworkRefusesEndsInTheFailurePath()
+    {
+        Host.Web.RefuseTokens = true;
+        Do("tap FacebookButton");
+        Player.Run(3f);
+        Assert.True(LoginButtonShown);
+        Assert.False(PlayerPrefs.HasKey("FB"));
+        Assert.Equal(SocialNetworkType.None, AppController.GetInstance().SocialWorker.GetCurrentType());
+        Host.Web.RefuseTokens = false;
+        LogIn("tap FacebookButton");
+        Assert.Equal(SocialNetworkType.Facebook, AppController.GetInstance().SocialWorker.GetCurrentType());
+    }
+
+    [Fact]
+    public void ARememberedVkSessionIsCheckedAtTheNextStartAndDroppedWhenRefused()
+    {
+        LogIn("tap LanguageButton1", "tap FacebookButton", "tap VKButton");
+        Start();
+        Player.Run(2f);
+        Assert.False(LoginButtonShown);
+        Assert.Equal(SocialNetworkType.VK, AppController.GetInstance().SocialWorker.GetCurrentType());
+        Host.Web.RefuseTokens = true;
+        Start();
+        Assert.True(Player.RunUntil(() => LoginButtonShown, 10f));
+        Assert.Equal(SocialNetworkType.None, AppController.GetInstance().SocialWorker.GetCurrentType());
+    }
+
+    [Fact]
+    public void InvitesGoThroughTheLoggedInNetwork()
+    {
+        LogIn("tap FacebookButton");
+        Do("tap InviteButton");
+        Assert.True(Player.RunUntil(() => Host.Web.Requests.Count == 1, 5f));
+        Assert.Equal("fb", Host.Web.Requests[0].network);
+    }
+
+    [Fact]
+    public void FriendsBestScoresForTheBoardComeFromTheGameServer()
+    {
+        LogIn("tap FacebookButton");
+        FriendsLevelScore received = null;
+        AppController.GetInstance().SocialWorker.OnFriendScoreRecieved += s => received = s;
+        Do("tap PlayButton");
+        Assert.True(Player.RunUntil(() => received != null, 10f));
+        Assert.Contains("friends/get_best_friends", Host.Game.Requests);
+        Assert.Equal(new[] { 2400, 1800 }, received.Friends.Select(f => f.Score).ToArray());
+    }
+
+    [Fact]
+    public void SharingAWheelPrizePostsToTheWall()
+    {
+        LogIn("tap FacebookButton");
+        for (int spin = 0; spin < 6 && Host.Web.Posts.Count == 0; spin++)
+        {
+            Do("tap WheelButton", "tap SpinButton");
+            Assert.True(Player.RunUntil(() => Windows().SequenceEqual(new[] { "RewardWindow" }), 15f));
+            Do("tap ShareButton");
+            Player.RunUntil(() => Host.Web.Posts.Count == 1, 3f);
+            if (Windows().Length > 0) Do("tap CloseButton");
+        }
+        Assert.Equal("fb", Host.Web.Posts.Single().network);
+        Assert.Contains("Candy Boom", Host.Web.Posts[0].fields["name"]);
+    }
+
+    [Fact]
+    public void FriendsAvatarsAreCachedAndReadFromTheCacheNextTime()
+    {
+        LogIn("tap FacebookButton");
+        string cached = Path.Combine(Application.persistentDataPath, "avatars", "Facebook1002.png");
+        Assert.True(File.Exists(cached));
+        byte[] png = File.ReadAllBytes(cached);
+        png[19] = 16;
+        File.WriteAllBytes(cached, png);
+        Start();
+        Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<FriendNode>().Any(n => n.ImageRenderer.material.mainTexture is Texture t && t.width == 16), 10f));
+    }
+}
