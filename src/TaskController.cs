@@ -419,8 +419,9 @@ public class TaskController : MonoBehaviour
         {
             _taskValues.Tasks[TaskType.jar]--;
             // Jars reduce the target but add no points and fly no icon, so the panel number for
-            // jars is not refreshed here.
+            // jars is refreshed here at once.
             this._points = this._points;
+            DicreaseDispalyedNumber(TaskType.jar);
         }
 
         CalculateTask();

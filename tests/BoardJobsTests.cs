@@ -23,14 +23,16 @@ public class BoardJobsTests : BoardWorld
     {
         string[] rows = (string[])Plain.Clone();
         rows[7] = "HbpoygbH";
-        Play(rows, new[] { "........", "........", "........", ".J....J.", "........", "........", "........", "........" }, moves: 17, tasks: "{\"jar\":2}");
+        Play(rows, new[] { "J.......", "........", "........", "......J.", "........", "........", "........", "........" }, moves: 17, tasks: "{\"jar\":2}");
         Assert.Equal(4, UserDataHolder.GetLives());
         Assert.Equal("RRBRPOYG", Row(0));
         Assert.Equal(ItemType.Hole, Field[0, 7].Type);
         BaseItem[,] back = (BaseItem[,])typeof(FieldController).GetField("_backField", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Controller);
-        Assert.True(back[1, 3] is Jar && back[6, 3] is Jar && back[0, 0] == null);
+        Assert.True(back[0, 0] is Jar && back[6, 3] is Jar && back[1, 3] == null);
         Assert.Equal(17, Moves);
         Assert.Equal("2", Label("taskText"));
+        Swap(2, 0, 3, 0);
+        Assert.Equal("1", Label("taskText"));
     }
 
     [Fact]
