@@ -107,6 +107,8 @@ public class EndMovesWindow : BaseWindow
 	       if(UserDataHolder.CheckCoins(200))
 	       {
 		       UserDataHolder.BuyMoves();
+		       if (_reason == LooseReason.Time) SendTimePurchaseData();
+		       else SendMovePurchaseData();
 		       // CloseWindow invokes the callback first, so the caller already sees Purchase when
 		       // the timer stops.
 		       this.CloseWindow(EndMovesWindowResut.Purchase);

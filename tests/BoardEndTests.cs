@@ -45,6 +45,8 @@ public class BoardEndTests : BoardWorld
         Assert.True(Player.RunUntil(() => Application.loadedLevelName == "menu", 10f));
         Assert.Equal(UserDataHolder.GetPlayerExp().ToString(), Label("PlayerExpLabel"));
         Assert.True(UserDataHolder.GetPlayerExp() >= score);
+        Assert.Contains(Host.Web.Events, e => e.Contains("\"event\":\"get extra moves\"") && e.Contains("\"coin_operations\":200"));
+        Assert.Contains(Host.Web.Events, e => e.Contains("\"event\":\"lose game\""));
         Start();
         Assert.Equal(UserDataHolder.GetPlayerExp().ToString(), Label("PlayerExpLabel"));
         Assert.Equal("4", Label("livesCount"));
