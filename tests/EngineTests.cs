@@ -63,7 +63,7 @@ public class EngineTests : World
     {
         PlayerPrefs.SetInt("coins", 7);
         PlayerPrefs.SetString("name", "x");
-        typeof(PlayerPrefs).GetField("values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        World.ForgetLoadedPrefs();
         Assert.Equal(7, PlayerPrefs.GetInt("coins"));
         Assert.Equal("x", PlayerPrefs.GetString("name"));
         Assert.Equal(0, PlayerPrefs.GetInt("name"));

@@ -27,7 +27,7 @@ public class ServicesTests : World
         UserOptions options = PlayerPrefsSaver.ReadUserOptions();
         options.Music = false;
         PlayerPrefsSaver.WriteUserOptions(options);
-        typeof(PlayerPrefs).GetField("values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        World.ForgetLoadedPrefs();
 
         Assert.Equal(42, PlayerPrefsSaver.ReadUserData().Coins);
         Assert.False(PlayerPrefsSaver.ReadUserOptions().Music);

@@ -26,7 +26,7 @@ public abstract class PlayerWorld : IDisposable
     {
         Host?.Dispose();
         typeof(MenuGUIController).GetField("firstLaunch", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
-        typeof(PlayerPrefs).GetField("values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        World.ForgetLoadedPrefs();
         Host = new Player(Folder, game, web);
         Assert.True(Player.RunUntil(() => Application.loadedLevelName == "menu", 15f));
         Player.Run(1.2f);

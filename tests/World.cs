@@ -16,6 +16,12 @@ public abstract class World : IDisposable
     }
 
     public virtual void Dispose() { Engine.Reset(); }
+
+    /// <summary>Forgets the PlayerPrefs read into memory, as a new process of the game would.</summary>
+    public static void ForgetLoadedPrefs()
+    {
+        typeof(PlayerPrefs).GetField("values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
 }
 
 /// <summary>A fresh player with the two stand-in servers running and the game's outside addresses sent to them.</summary>
