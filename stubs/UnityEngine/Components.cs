@@ -47,7 +47,6 @@ namespace UnityEngine
         public readonly Dictionary<string, List<KeyValuePair<float, string>>> Events = new Dictionary<string, List<KeyValuePair<float, string>>>();
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && (bool)v; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) ? (int)v : 0; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
         public void SetTrigger(string name)
         {
@@ -75,9 +74,8 @@ namespace UnityEngine
         public float startRotation { get; set; }
         public float startSize { get; set; } = 1f;
         public float startSpeed { get; set; } = 1f;
-        public int particleCount { get; private set; }
-        public void Emit(int count) { particleCount += count; }
-        public void Emit(Particle particle) { particleCount++; }
+        public void Emit(int count) { }
+        public void Emit(Particle particle) { }
     }
 
     public class Texture : Object

@@ -179,12 +179,6 @@ namespace UnityEngine
             return true;
         }
 
-        internal static IEnumerator InvokeLater(MonoBehaviour target, string method, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Send(target, method);
-        }
-
         internal static void QueueDestroy(Object obj) { if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj); }
 
         static void FlushDestroyQueue()
@@ -374,7 +368,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
         {
-            GameObject copy = new GameObject(parent == null ? src.name + "(Clone)" : src.name) { tag = src.tag, layer = src.layer };
+            GameObject copy = new GameObject(parent == null ? src.name + "(Clone)" : src.name) { tag = src.tag };
             if (!src.activeSelf) copy.SetActive(false);
             copy.transform.parent = parent;
             copy.transform.localPosition = src.transform.localPosition;

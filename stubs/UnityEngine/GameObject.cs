@@ -13,7 +13,6 @@ namespace UnityEngine
         internal bool isAsset;
         bool _active = true;
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
 
@@ -80,8 +79,6 @@ namespace UnityEngine
         {
             return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
         public static GameObject FindGameObjectWithTag(string tag)
         {
@@ -163,9 +160,6 @@ namespace UnityEngine
 
         public void StopAllCoroutines() { foreach (Coroutine co in coroutines) co.done = true; }
 
-        public void Invoke(string methodName, float time) { StartCoroutine(Engine.InvokeLater(this, methodName, time)); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -189,7 +183,6 @@ namespace UnityEngine
         }
 
         public Transform root { get { return _parent == null ? this : _parent.root; } }
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
         public Vector3 position
@@ -198,7 +191,6 @@ namespace UnityEngine
             set { localPosition = _parent == null ? value : value - _parent.position; }
         }
 
-        public void SetParent(Transform p) { parent = p; }
         public void Translate(Vector3 translation) { localPosition += translation; }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), 1f); }
 
