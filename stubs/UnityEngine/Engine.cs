@@ -64,12 +64,15 @@ namespace UnityEngine
             foreach (KeyValuePair<float, Action> due in timed.Where(t => t.Key <= Time.time).ToList()) { timed.Remove(due); due.Value(); }
             foreach (MonoBehaviour mb in Behaviours().Where(b => !b.started).ToList())
                 if (mb && mb.isActiveAndEnabled && !mb.started) { mb.started = true; Send(mb, "Start"); }
-            foreach (MonoBehaviour mb in Behaviours().Where(b => b.started).ToList())
-                if (mb && mb.isActiveAndEnabled) Send(mb, "Update");
-            foreach (MonoBehaviour mb in Behaviours().ToList())
+            // One list serves the rest of the frame: what is added later runs its first Update and its
+            // coroutines' next steps in the next frame, as in Unity.
+            List<MonoBehaviour> live = Behaviours().ToList();
+            foreach (MonoBehaviour mb in live)
+                if (mb.started && mb && mb.isActiveAndEnabled) Send(mb, "Update");
+            foreach (MonoBehaviour mb in live)
                 foreach (Coroutine co in mb.coroutines.ToList())
                     if (co.lastFrame != frameCount) Advance(co);
-            foreach (MonoBehaviour mb in Behaviours()) mb.coroutines.RemoveAll(c => c.done);
+            foreach (MonoBehaviour mb in live) mb.coroutines.RemoveAll(c => c.done);
             FlushDestroyQueue();
             if (pendingScene != null) LoadNow();
             Input.EndFrame();
