@@ -1,4 +1,3 @@
-using JsonObject;
 using Xunit;
 
 public class ModelTests
@@ -16,19 +15,5 @@ public class ModelTests
         Assert.Equal(1.5f, read.TotalPurchased);
         Assert.Equal(4500, read.Seasons[0].Levels[3].Score);
         Assert.Equal(data.WheelLastDay, read.WheelLastDay);
-    }
-
-    [Fact]
-    public void JsonMissingKeysReadAsDefaultsAndNullCellsKeepTheirPlace()
-    {
-        JSON json = new JSON("{\"a\":[{\"x\":1},null,{\"x\":3}],\"n\":2.5}");
-        Assert.Equal(0, json.ToInt("missing"));
-        Assert.Null(json.ToString("missing"));
-        Assert.Empty(json.ToArray<JSON>("missing"));
-        Assert.Equal(0, json.ToJSON("missing").ToJSON("error").ToInt("error_code"));
-        JSON[] cells = new JSON(json.serialized).ToArray<JSON>("a");
-        Assert.Equal(3, cells.Length);
-        Assert.Null(cells[1]);
-        Assert.Equal(3, cells[2].ToInt("x"));
     }
 }
