@@ -140,7 +140,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 		string uids = String.Empty;
 		// Only the first user id is invited. An empty list calls back with a default response and
 		// sends nothing.
-		if (invite.UserIds.Length > 0)
+		if (invite.UserIds != null && invite.UserIds.Length > 0)
 		{
 			uids = invite.UserIds[0];
 		}

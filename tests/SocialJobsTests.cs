@@ -62,13 +62,26 @@ public class SocialJobsTests : PlayerWorld
         Assert.Equal(SocialNetworkType.None, AppController.GetInstance().SocialWorker.GetCurrentType());
     }
 
-    [Fact]
-    public void InvitesGoThroughTheLoggedInNetwork()
+    [Theory]
+    [InlineData(SocialNetworkType.Facebook)]
+    [InlineData(SocialNetworkType.VK)]
+    public void InvitesGoThroughTheLoggedInNetwork(SocialNetworkType network)
     {
-        LogIn("tap FacebookButton");
+        if (network == SocialNetworkType.Facebook) LogIn("tap FacebookButton");
+        else LogIn("tap LanguageButton1", "tap FacebookButton", "tap VKButton");
         Do("tap InviteButton");
-        Assert.True(Player.RunUntil(() => Host.Web.Requests.Count == 1, 5f));
-        Assert.Equal("fb", Host.Web.Requests[0].network);
+        if (network == SocialNetworkType.Facebook)
+        {
+            Assert.True(Player.RunUntil(() => Host.Web.Requests.Count == 1, 5f));
+            Assert.Equal("fb", Host.Web.Requests[0].network);
+            return;
+        }
+        BaseResponse answer = null;
+        AppController.GetInstance().SocialWorker.Invite(new InviteData("empty", "http://apps.facebook.com/candy_boom"), r => answer = r);
+        Assert.NotNull(answer);
+        Assert.Empty(Host.Web.Requests);
+        Do("tap ShopButton");
+        Assert.Equal(new[] { "BankWindow" }, Windows());
     }
 
     [Fact]

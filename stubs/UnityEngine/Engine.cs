@@ -61,7 +61,7 @@ namespace UnityEngine
             Time.deltaTime = dt;
             Time.time += dt;
             RunMainThreadQueue();
-            foreach (KeyValuePair<float, Action> due in timed.Where(t => t.Key <= Time.time).ToList()) { timed.Remove(due); due.Value(); }
+            foreach (KeyValuePair<float, Action> due in timed.Where(t => t.Key <= Time.time).ToList()) { timed.Remove(due); Guarded(due.Value); }
             foreach (MonoBehaviour mb in Behaviours().Where(b => !b.started).ToList())
                 if (mb && mb.isActiveAndEnabled && !mb.started) { mb.started = true; Send(mb, "Start"); }
             // One list serves the rest of the frame: what is added later runs its first Update and its
@@ -94,7 +94,14 @@ namespace UnityEngine
         {
             List<Action> actions;
             lock (mainThreadQueue) { actions = mainThreadQueue.ToList(); mainThreadQueue.Clear(); }
-            foreach (Action a in actions) a();
+            foreach (Action a in actions) Guarded(a);
+        }
+
+        /// <summary>Runs the game's code for a tap, a callback or a timer; an exception is logged and the frames go on, as in Unity.</summary>
+        internal static void Guarded(Action action)
+        {
+            try { action(); }
+            catch (Exception ex) { Debug.LogException(ex); }
         }
 
         internal static IEnumerable<GameObject> LiveObjects() { return objects.Where(g => g && !g.isAsset).ToList(); }

@@ -65,7 +65,7 @@ public class tk2dUIItem : MonoBehaviour
     public event Action<tk2dUIItem> OnClickUIItem;
 
     /// <summary>A tap on the item: raises OnClickUIItem.</summary>
-    public void Press() { if (OnClickUIItem != null) OnClickUIItem(this); }
+    public void Press() { if (OnClickUIItem != null) Engine.Guarded(() => OnClickUIItem(this)); }
 
     /// <summary>Whether anything listens to the item's taps.</summary>
     public bool HasListeners { get { return OnClickUIItem != null; } }
