@@ -92,7 +92,9 @@ public static class GameScene
         FieldGUIController gui = Add<FieldGUIController>("FieldGUI");
         Scenes.Set(gui, "taskPanelController", panel);
         Scenes.Set(gui, "offerButton", Add<OfferButtonController>("OfferButton", gui.transform));
-        Add<LivesPanelController>("LivesPanel").TaskController = task;
+        LivesPanelController lives = Add<LivesPanelController>("LivesPanel");
+        lives.TaskController = task;
+        lives.FakeInfo = true;
         Add<tk2dCameraAnchor>("Anchor (UpperCenter)");
         Add<Camera>("Main Camera").tag = "MainCamera";
     }

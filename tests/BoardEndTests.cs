@@ -25,6 +25,7 @@ public class BoardEndTests : BoardWorld
     public void OutOfMovesTwoHundredCoinsBuyFifteenMoreAndDecliningEndsTheRunWithItsScore()
     {
         Play(Plain, moves: 1);
+        Assert.Equal("", Label("TimerText"));
         Swap(2, 0, 3, 0);
         Assert.True(Player.RunUntil(() => Windows().Contains("EndMovesWindow"), 10f));
         Do("tap BuyButton");
@@ -40,6 +41,7 @@ public class BoardEndTests : BoardWorld
         Assert.True(Player.RunUntil(() => Windows().Contains("EndMovesWindow"), 10f));
         Do("tap BackButton");
         Assert.Equal(new[] { "WinLevelWindow" }, Windows());
+        Assert.True(Player.RunUntil(() => Label("TimerText") != "", 2f));
         Assert.Equal(UserDataHolder.GetPlayerExp().ToString(), Label("ScoreText").Replace(" ", "").TrimStart('S', 'c', 'o', 'r', 'e', ':'));
         Do("tap CloseButton");
         Assert.True(Player.RunUntil(() => Application.loadedLevelName == "menu", 10f));

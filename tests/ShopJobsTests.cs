@@ -78,9 +78,12 @@ public class LivesJobsTests : PlayerWorld
     [Fact]
     public void PlaySpendsALifeThatComesBackAfterThirtyMinutes()
     {
+        Assert.Equal("", Label("TimerText"));
         Do("tap PlayButton", "wait 1");
         Assert.Equal("game", Application.loadedLevelName);
         Assert.Equal(4, UserDataHolder.GetLives());
+        Do("tap FieldGUI/ExitButton", "tap BackButton", "tap CloseButton", "wait 2");
+        Assert.Matches("^29:\\d\\d$", Label("TimerText"));
         UserData saved = PlayerPrefsSaver.ReadUserData();
         saved.LiveTime = System.DateTime.Now.AddMinutes(-31).ToString(UserData.TIME_PATTERN);
         PlayerPrefsSaver.WriteUserData(saved);

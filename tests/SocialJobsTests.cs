@@ -28,6 +28,7 @@ public class SocialJobsTests : PlayerWorld
             LogIn("tap " + key + "Button");
         }
         Assert.Equal(network, AppController.GetInstance().SocialWorker.GetCurrentType());
+        Assert.DoesNotContain(Object.FindObjectsOfType<TextMesh>(), t => t.name == "LoginLabel");
         Assert.Contains("authentication/start", Host.Game.Requests);
         Assert.Equal(new[] { "1", "2" }, Object.FindObjectsOfType<TextMesh>().Where(t => t.name == "LevelNumber" && t.text != "").Select(t => t.text).ToArray());
         Assert.True(PlayerPrefs.HasKey(key));
