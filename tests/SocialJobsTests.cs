@@ -50,17 +50,21 @@ public class SocialJobsTests : PlayerWorld
     }
 
     [Fact]
-    public void ARememberedVkSessionIsCheckedAtTheNextStartAndDroppedWhenRefused()
+    public void ARememberedVkSessionIsCheckedAtTheNextStartAndAnEditedOneLogsInAfresh()
     {
         LogIn("tap LanguageButton1", "tap FacebookButton", "tap VKButton");
-        Start();
+        string session = PlayerPrefs.GetString("VK");
+        Start(newWeb: true);
         Player.Run(2f);
         Assert.False(LoginButtonShown);
         Assert.Equal(SocialNetworkType.VK, AppController.GetInstance().SocialWorker.GetCurrentType());
-        Host.Web.RefuseTokens = true;
-        Start();
-        Assert.True(Player.RunUntil(() => LoginButtonShown, 10f));
-        Assert.Equal(SocialNetworkType.None, AppController.GetInstance().SocialWorker.GetCurrentType());
+        Assert.Equal("Alex", AppController.GetInstance().SocialWorker.GetCurrentSocialProfile().FirstName);
+        Assert.Equal(session, PlayerPrefs.GetString("VK"));
+        string edited = System.Text.RegularExpressions.Regex.Replace(session, "vk-1001-.", "vk-1001-x");
+        PlayerPrefs.SetString("VK", edited);
+        Start(newWeb: true);
+        Assert.True(Player.RunUntil(() => PlayerPrefs.GetString("VK") != edited, 10f), "the edited session was kept");
+        Assert.Equal(SocialNetworkType.VK, AppController.GetInstance().SocialWorker.GetCurrentType());
     }
 
     [Theory]

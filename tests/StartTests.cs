@@ -10,7 +10,7 @@ public abstract class PlayerWorld : IDisposable
     protected readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
     protected Player Host;
     readonly Servers.GameServer game = new Servers.GameServer();
-    readonly Servers.SocialWebServer web;
+    Servers.SocialWebServer web;
 
     /// <summary>A new device: no network's SDK remembers a sign-in.</summary>
     protected PlayerWorld()
@@ -21,10 +21,11 @@ public abstract class PlayerWorld : IDisposable
         Start();
     }
 
-    /// <summary>Starts the game, or starts it again as after the player closed it.</summary>
-    protected void Start()
+    /// <summary>Starts the game, or starts it again as after the player closed it; the outside web too, if asked.</summary>
+    protected void Start(bool newWeb = false)
     {
         Host?.Dispose();
+        if (newWeb) { web.Dispose(); web = new Servers.SocialWebServer(game.Port); }
         typeof(MenuGUIController).GetField("firstLaunch", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
         World.ForgetLoadedPrefs();
         Host = new Player(Folder, game, web);

@@ -23,9 +23,7 @@ namespace Servers
         readonly HttpListener listener = new HttpListener();
         readonly JObj data;
         readonly string folder;
-        readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
         readonly Dictionary<string, string> codes = new Dictionary<string, string>();
-        int issued;
 
         /// <summary>Where the game server listens; the address file points there.</summary>
         public int GamePort;
@@ -71,17 +69,15 @@ namespace Servers
             WWW.Redirects[trackerUrl] = local + "tracker/";
         }
 
-        /// <summary>A token for this device's account, as the network's sign-in would give.</summary>
+        /// <summary>
+        /// A token for this device's account, as the network's sign-in would give: it names the network, the
+        /// account and a fresh nonce, and carries their signature, so a later start of the server still knows it.
+        /// </summary>
         public string IssueToken(string network)
         {
-            lock (tokens)
-            {
-                string token = network + "-token-" + ++issued;
-                tokens[token] = Player;
-                return token;
-            }
+            string stem = network + "-" + Player + "-" + Guid.NewGuid().ToString("N");
+            return stem + "-" + Md5(stem + (string)data["token_key"]);
         }
-
         async Task Loop()
         {
             while (listener.IsListening)
@@ -131,8 +127,10 @@ namespace Servers
 
         string UserOf(Dictionary<string, string> args)
         {
-            lock (tokens)
-                return !RefuseTokens && args.TryGetValue("access_token", out string t) && t != null && tokens.TryGetValue(t, out string id) ? id : null;
+            if (RefuseTokens || !args.TryGetValue("access_token", out string t) || t == null) return null;
+            int sig = t.LastIndexOf('-');
+            string[] parts = t.Split('-');
+            return parts.Length == 4 && Md5(t.Substring(0, sig) + (string)data["token_key"]) == t.Substring(sig + 1) ? parts[1] : null;
         }
 
         JObj User(string id) { return data["users"].AsArray().Select(u => u.AsObject()).First(u => (string)u["id"] == id); }
