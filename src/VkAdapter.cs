@@ -524,7 +524,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 		request.Url = PrepareRequest("photos.getWallUploadServer", parameters);
 		StartWebRequest(request, httpResponseUploadServer =>
 		{
-			OnUploadFinished(httpResponseUploadServer, callback);
+			OnGetUploadServerFinised(httpResponseUploadServer, pictureUrl, callback);
 		});
 	}
 
@@ -544,6 +544,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 				request.Url = cutImageUrl.ToString();
 				StartWebRequest(request, httpResponseCut =>
 				{
+					OnCutImageFinised(httpResponseCut, callback);
 				});
 				break;
 			case HttpResponseType.Timeout:
@@ -580,6 +581,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 				request.Url = url;
 				StartWebRequest(request, httpResponseUpload =>
 				{
+					OnUploadFinished(httpResponseUpload, callback);
 				});
 				return;
 			case HttpResponseType.Timeout:

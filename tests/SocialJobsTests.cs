@@ -101,10 +101,13 @@ public class SocialJobsTests : PlayerWorld
         Assert.Equal(new[] { 2400, 1800 }, received.Friends.Select(f => f.Score).ToArray());
     }
 
-    [Fact]
-    public void SharingAWheelPrizePostsToTheWall()
+    [Theory]
+    [InlineData(SocialNetworkType.Facebook)]
+    [InlineData(SocialNetworkType.VK)]
+    public void SharingAWheelPrizePostsToTheWall(SocialNetworkType network)
     {
-        LogIn("tap FacebookButton");
+        if (network == SocialNetworkType.Facebook) LogIn("tap FacebookButton");
+        else LogIn("tap LanguageButton1", "tap FacebookButton", "tap VKButton");
         for (int spin = 0; spin < 6 && Host.Web.Posts.Count == 0; spin++)
         {
             Do("tap WheelButton", "tap SpinButton");
@@ -112,6 +115,12 @@ public class SocialJobsTests : PlayerWorld
             Do("tap ShareButton");
             Player.RunUntil(() => Host.Web.Posts.Count == 1, 3f);
             if (Windows().Length > 0) Do("tap CloseButton");
+        }
+        if (network == SocialNetworkType.VK)
+        {
+            Assert.Equal("vk", Host.Web.Posts.Single().network);
+            Assert.Matches("^photo1001_1,http://apps.facebook.com/candy_boom$", Host.Web.Posts[0].fields["attachments"]);
+            return;
         }
         Assert.Equal("fb", Host.Web.Posts.Single().network);
         Assert.Contains("Candy Boom", Host.Web.Posts[0].fields["name"]);

@@ -1,12 +1,13 @@
-// Stand-in for the outside web: the Facebook Graph API, the VK REST API, the OK OAuth pages and REST API, the
-// picture and server-address files of the game's static host, and the analytics event tracker. Its users and
-// friendships come from social.json beside it; it issues tokens, answers by them, and records posts, requests,
-// invites and analytics events.
+// Stand-in for the outside web: the Facebook Graph API, the VK REST API and photo upload, the OK OAuth pages and
+// REST API, the picture and server-address files of the game's static host, the game's picture service (its share
+// pictures are one blank placeholder, share.png), and the analytics event tracker. Its users and friendships come
+// from social.json beside it; it issues tokens, answers by them, and records posts, requests, invites and events.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
@@ -24,6 +25,9 @@ namespace Servers
         readonly JObj data;
         readonly string folder;
         readonly Dictionary<string, string> codes = new Dictionary<string, string>();
+        readonly Dictionary<string, (int server, string hash, string owner, byte[] picture)> uploads = new Dictionary<string, (int, string, string, byte[])>();
+        static readonly HttpClient client = new HttpClient();
+        int savedPhotos;
 
         /// <summary>Where the game server listens; the address file points there.</summary>
         public int GamePort;
@@ -66,6 +70,9 @@ namespace Servers
             WWW.Redirects["https://api.odnoklassniki.ru/"] = local + "okapi/";
             WWW.Redirects["https://connect.ok.ru/"] = local + "okconnect/";
             WWW.Redirects["http://static.example/"] = local + "static/";
+            WWW.Redirects["http://images.example/"] = local + "images/";
+            WWW.Redirects["http://logos.static.example/"] = local + "logos/";
+            WWW.Redirects["http://logos.static.candy-game.example/"] = local + "logos/";
             WWW.Redirects[trackerUrl] = local + "tracker/";
         }
 
@@ -85,8 +92,11 @@ namespace Servers
                 HttpListenerContext context;
                 try { context = await listener.GetContextAsync(); }
                 catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception ex) { Reply(context, 500, "text/plain", ex.Message); }
+                _ = Task.Run(() =>
+                {
+                    try { Handle(context); }
+                    catch (Exception ex) { Reply(context, 500, "text/plain", ex.Message); }
+                });
             }
         }
 
@@ -97,6 +107,7 @@ namespace Servers
             int q = raw.IndexOf('?');
             string path = q < 0 ? raw : raw.Substring(0, q);
             Dictionary<string, string> args = Parse(q < 0 ? "" : raw.Substring(q + 1), false);
+            if (path.StartsWith("/vkupload/")) { Upload(context, path.Substring(10)); return; }
             if (request.HasEntityBody)
                 foreach (var p in Parse(new StreamReader(request.InputStream).ReadToEnd(), true)) args[p.Key] = p.Value;
             string[] parts = path.Trim('/').Split('/');
@@ -108,6 +119,8 @@ namespace Servers
                 case "okapi": Ok(context, string.Join("/", parts.Skip(1)), args); break;
                 case "okconnect": OkPost(context, args); break;
                 case "static": Static(context, string.Join("/", parts.Skip(1))); break;
+                case "images": PostImage(context, args); break;
+                case "logos": Picture(context, Path.Combine(folder, "share.png")); break;
                 case "tracker": lock (Events) Events.Add(args.TryGetValue("event", out string e) ? e : ""); Json(context, new JObj { ["ok"] = true }); break;
                 default: Reply(context, 404, "text/plain", "not found"); break;
             }
@@ -192,8 +205,39 @@ namespace Servers
                 case "wall.post": lock (Posts) Posts.Add(("vk", args)); Json(context, new JObj { ["response"] = new JObj { ["post_id"] = Posts.Count } }); break;
                 case "apps.sendRequest": lock (Requests) Requests.Add(("vk", args)); Json(context, new JObj { ["response"] = Requests.Count }); break;
                 case "groups.join": Json(context, new JObj { ["response"] = 1 }); break;
+                case "photos.getWallUploadServer": Json(context, new JObj { ["response"] = new JObj { ["upload_url"] = "http://127.0.0.1:" + Port + "/vkupload/" + me, ["mid"] = int.Parse(me) } }); break;
+                case "photos.saveWallPhoto": SaveWallPhoto(context, me, args); break;
                 default: Json(context, new JObj { ["error"] = new JObj { ["error_code"] = 3, ["error_msg"] = "Unknown method passed" } }); break;
             }
+        }
+
+        /// <summary>The game's picture service: takes the picture at src, sends it to dst and answers what dst answered.</summary>
+        void PostImage(HttpListenerContext context, Dictionary<string, string> args)
+        {
+            byte[] picture = client.GetByteArrayAsync(WWW.Resolve(args["src"])).Result;
+            HttpResponseMessage sent = client.PostAsync(WWW.Resolve(args["dst"]), new ByteArrayContent(picture)).Result;
+            Reply(context, (int)sent.StatusCode, "application/json", sent.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>A VK upload address: keeps the picture and answers where it lies and its hash.</summary>
+        void Upload(HttpListenerContext context, string owner)
+        {
+            MemoryStream body = new MemoryStream();
+            context.Request.InputStream.CopyTo(body);
+            if (body.Length == 0) { Json(context, new JObj { ["error"] = "no picture" }, 400); return; }
+            string photo = Guid.NewGuid().ToString("N"), hash = Convert.ToHexString(MD5.HashData(body.ToArray())).ToLowerInvariant();
+            lock (uploads) uploads[photo] = (Port, hash, owner, body.ToArray());
+            Json(context, new JObj { ["server"] = Port, ["photo"] = photo, ["hash"] = hash });
+        }
+
+        void SaveWallPhoto(HttpListenerContext context, string me, Dictionary<string, string> args)
+        {
+            bool known;
+            lock (uploads) known = args.TryGetValue("photo", out string photo) && uploads.TryGetValue(photo, out var upload) && upload.owner == me
+                && args.GetValueOrDefault("server") == upload.server.ToString() && args.GetValueOrDefault("hash") == upload.hash;
+            if (!known) { Json(context, new JObj { ["error"] = new JObj { ["error_code"] = 100, ["error_msg"] = "One of the parameters specified was missing or invalid" } }); return; }
+            int pid = System.Threading.Interlocked.Increment(ref savedPhotos);
+            Json(context, new JObj { ["response"] = new JArr(new JObj { ["id"] = "photo" + me + "_" + pid, ["pid"] = pid, ["owner_id"] = int.Parse(me) }) });
         }
 
         JObj VkProfile(string id)
@@ -274,6 +318,11 @@ namespace Servers
             if (path == "mobile/server_address.txt") { Reply(context, 200, "text/plain", "127.0.0.1:" + GamePort); return; }
             string file = Path.Combine(folder, path.Replace('/', Path.DirectorySeparatorChar));
             if (!path.StartsWith("avatars/") || !File.Exists(file)) { Reply(context, 404, "text/plain", "not found"); return; }
+            Picture(context, file);
+        }
+
+        static void Picture(HttpListenerContext context, string file)
+        {
             byte[] bytes = File.ReadAllBytes(file);
             context.Response.ContentType = "image/png";
             context.Response.OutputStream.Write(bytes);
