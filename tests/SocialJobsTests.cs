@@ -14,6 +14,13 @@ public class SocialJobsTests : PlayerWorld
         Player.Run(1f);
     }
 
+    /// <summary>Logs in with Facebook, or with VK through the Russian menu's network choice.</summary>
+    void LogIn(SocialNetworkType network)
+    {
+        if (network == SocialNetworkType.Facebook) LogIn("tap FacebookButton");
+        else LogIn("tap LanguageButton1", "tap FacebookButton", "tap VKButton");
+    }
+
     [Theory]
     [InlineData(SocialNetworkType.Facebook, "FB")]
     [InlineData(SocialNetworkType.VK, "VK")]
@@ -72,8 +79,7 @@ public class SocialJobsTests : PlayerWorld
     [InlineData(SocialNetworkType.VK)]
     public void InvitesGoThroughTheLoggedInNetwork(SocialNetworkType network)
     {
-        if (network == SocialNetworkType.Facebook) LogIn("tap FacebookButton");
-        else LogIn("tap LanguageButton1", "tap FacebookButton", "tap VKButton");
+        LogIn(network);
         Do("tap InviteButton");
         if (network == SocialNetworkType.Facebook)
         {
@@ -106,8 +112,7 @@ public class SocialJobsTests : PlayerWorld
     [InlineData(SocialNetworkType.VK)]
     public void SharingAWheelPrizePostsToTheWall(SocialNetworkType network)
     {
-        if (network == SocialNetworkType.Facebook) LogIn("tap FacebookButton");
-        else LogIn("tap LanguageButton1", "tap FacebookButton", "tap VKButton");
+        LogIn(network);
         for (int spin = 0; spin < 6 && Host.Web.Posts.Count == 0; spin++)
         {
             Do("tap WheelButton", "tap SpinButton");
