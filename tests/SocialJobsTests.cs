@@ -59,7 +59,7 @@ public class SocialJobsTests : PlayerWorld
     [Fact]
     public void ARememberedVkSessionIsCheckedAtTheNextStartAndAnEditedOneLogsInAfresh()
     {
-        LogIn("tap LanguageButton1", "tap FacebookButton", "tap VKButton");
+        LogIn(SocialNetworkType.VK);
         string session = PlayerPrefs.GetString("VK");
         Start(newWeb: true);
         Player.Run(2f);

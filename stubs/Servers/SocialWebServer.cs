@@ -43,6 +43,7 @@ namespace Servers
         public readonly List<string> Events = new List<string>();
 
         public int Port { get; private set; }
+        string Local { get { return "http://127.0.0.1:" + Port + "/"; } }
         public string Player { get { return (string)data["player"]; } }
         string Secret { get { return (string)data["ok_secret"]; } }
 
@@ -55,7 +56,7 @@ namespace Servers
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+            listener.Prefixes.Add(Local);
             listener.Start();
             Task.Run(Loop);
         }
@@ -63,7 +64,7 @@ namespace Servers
         /// <summary>Sends the game's outside addresses to this server through the WWW host table.</summary>
         public void Route(string trackerUrl)
         {
-            string local = "http://127.0.0.1:" + Port + "/";
+            string local = Local;
             WWW.Redirects["https://graph.facebook.com/"] = local + "fb/";
             WWW.Redirects["https://api.vk.com/"] = local + "vk/";
             WWW.Redirects["https://www.odnoklassniki.ru/"] = local + "okwww/";
@@ -83,8 +84,11 @@ namespace Servers
         public string IssueToken(string network)
         {
             string stem = network + "-" + Player + "-" + Guid.NewGuid().ToString("N");
-            return stem + "-" + Md5(stem + (string)data["token_key"]);
+            return stem + "-" + Signature(stem);
         }
+
+        string Signature(string stem) { return Md5(stem + (string)data["token_key"]); }
+
         async Task Loop()
         {
             while (listener.IsListening)
@@ -143,7 +147,7 @@ namespace Servers
             if (RefuseTokens || !args.TryGetValue("access_token", out string t) || t == null) return null;
             int sig = t.LastIndexOf('-');
             string[] parts = t.Split('-');
-            return parts.Length == 4 && Md5(t.Substring(0, sig) + (string)data["token_key"]) == t.Substring(sig + 1) ? parts[1] : null;
+            return parts.Length == 4 && Signature(t.Substring(0, sig)) == t.Substring(sig + 1) ? parts[1] : null;
         }
 
         JObj User(string id) { return data["users"].AsArray().Select(u => u.AsObject()).First(u => (string)u["id"] == id); }
@@ -205,7 +209,7 @@ namespace Servers
                 case "wall.post": lock (Posts) Posts.Add(("vk", args)); Json(context, new JObj { ["response"] = new JObj { ["post_id"] = Posts.Count } }); break;
                 case "apps.sendRequest": lock (Requests) Requests.Add(("vk", args)); Json(context, new JObj { ["response"] = Requests.Count }); break;
                 case "groups.join": Json(context, new JObj { ["response"] = 1 }); break;
-                case "photos.getWallUploadServer": Json(context, new JObj { ["response"] = new JObj { ["upload_url"] = "http://127.0.0.1:" + Port + "/vkupload/" + me, ["mid"] = int.Parse(me) } }); break;
+                case "photos.getWallUploadServer": Json(context, new JObj { ["response"] = new JObj { ["upload_url"] = Local + "vkupload/" + me, ["mid"] = int.Parse(me) } }); break;
                 case "photos.saveWallPhoto": SaveWallPhoto(context, me, args); break;
                 default: Json(context, new JObj { ["error"] = new JObj { ["error_code"] = 3, ["error_msg"] = "Unknown method passed" } }); break;
             }
@@ -224,9 +228,10 @@ namespace Servers
         {
             MemoryStream body = new MemoryStream();
             context.Request.InputStream.CopyTo(body);
-            if (body.Length == 0) { Json(context, new JObj { ["error"] = "no picture" }, 400); return; }
-            string photo = Guid.NewGuid().ToString("N"), hash = Convert.ToHexString(MD5.HashData(body.ToArray())).ToLowerInvariant();
-            lock (uploads) uploads[photo] = (Port, hash, owner, body.ToArray());
+            byte[] picture = body.ToArray();
+            if (picture.Length == 0) { Json(context, new JObj { ["error"] = "no picture" }, 400); return; }
+            string photo = Guid.NewGuid().ToString("N"), hash = Md5(picture);
+            lock (uploads) uploads[photo] = (Port, hash, owner, picture);
             Json(context, new JObj { ["server"] = Port, ["photo"] = photo, ["hash"] = hash });
         }
 
@@ -290,7 +295,8 @@ namespace Servers
             return args.TryGetValue("sig", out string sig) && sig == Md5(joined + Md5(args["access_token"] + Secret));
         }
 
-        static string Md5(string s) { return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(s))).ToLowerInvariant(); }
+        static string Md5(string s) { return Md5(Encoding.UTF8.GetBytes(s)); }
+        static string Md5(byte[] bytes) { return Convert.ToHexString(MD5.HashData(bytes)).ToLowerInvariant(); }
 
         JObj OkProfile(string id)
         {
