@@ -36,7 +36,7 @@ public class SocialJobsTests : PlayerWorld
         }
         Assert.Equal(network, AppController.GetInstance().SocialWorker.GetCurrentType());
         Assert.DoesNotContain(Object.FindObjectsOfType<TextMesh>(), t => t.name == "LoginLabel");
-        Assert.Contains("authentication/start", Host.Game.Requests);
+        Assert.True(Player.RunUntil(() => Host.Game.Requests.Contains("authentication/start") && Object.FindObjectsOfType<TextMesh>().Count(t => t.name == "LevelNumber" && t.text != "") == 2, 10f));
         Assert.Equal(new[] { "1", "2" }, Object.FindObjectsOfType<TextMesh>().Where(t => t.name == "LevelNumber" && t.text != "").Select(t => t.text).ToArray());
         Assert.True(PlayerPrefs.HasKey(key));
         Assert.Equal(network, PlayerPrefsSaver.ReadSocialData().Type);
@@ -62,7 +62,7 @@ public class SocialJobsTests : PlayerWorld
         LogIn(SocialNetworkType.VK);
         string session = PlayerPrefs.GetString("VK");
         Start(newWeb: true);
-        Player.Run(2f);
+        Assert.True(Player.RunUntil(() => AppController.GetInstance().SocialWorker.GetCurrentSocialProfile()?.FirstName == "Alex", 10f));
         Assert.False(LoginButtonShown);
         Assert.Equal(SocialNetworkType.VK, AppController.GetInstance().SocialWorker.GetCurrentType());
         Assert.Equal("Alex", AppController.GetInstance().SocialWorker.GetCurrentSocialProfile().FirstName);
@@ -136,7 +136,7 @@ public class SocialJobsTests : PlayerWorld
     {
         LogIn("tap FacebookButton");
         string cached = Path.Combine(Application.persistentDataPath, "avatars", "Facebook1002.png");
-        Assert.True(File.Exists(cached));
+        Assert.True(Player.RunUntil(() => File.Exists(cached), 10f));
         byte[] png = File.ReadAllBytes(cached);
         png[19] = 16;
         File.WriteAllBytes(cached, png);
