@@ -98,8 +98,10 @@ public class BackgroundJobsTests : PlayerWorld
     {
         Do("tap PlayButton", "wait 1");
         Player.RunUntil(() => Host.Web.Events.Count >= 3, 5f);
-        Assert.Contains(Host.Web.Events, e => e.Contains("\"event\":\"run\""));
-        string start = Host.Web.Events.Single(e => e.Contains("\"event\":\"new game\""));
+        string[] events;
+        lock (Host.Web.Events) events = Host.Web.Events.ToArray();
+        Assert.Contains(events, e => e.Contains("\"event\":\"run\""));
+        string start = events.Single(e => e.Contains("\"event\":\"new game\""));
         Assert.Contains("\"device_model\":\"Stand-in device\"", start);
         Assert.Contains("\"balance_attempts\":4", start);
         Assert.Contains("\"event_id\":\"2.4\"", start);
