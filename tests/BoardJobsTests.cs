@@ -120,8 +120,13 @@ public class BoardJobsTests : BoardWorld
         Assert.Equal(4, UserDataHolder.GetBonus(BonusTypes.Tornado));
         Assert.Equal(25, Moves);
 
-        for (int i = 0; i < 4; i++) { Do("tap TornadoButton"); Player.RunUntil(() => !Locked, 10f); Player.Run(2.5f); }
-        Assert.Equal(0, UserDataHolder.GetBonus(BonusTypes.Tornado));
+        for (int left = 3; left >= 0; left--)
+        {
+            Assert.True(Player.RunUntil(() => !Locked, 20f));
+            Do("tap TornadoButton");
+            Assert.Equal(left, UserDataHolder.GetBonus(BonusTypes.Tornado));
+        }
+        Assert.True(Player.RunUntil(() => !Locked, 20f));
         Do("tap TornadoButton");
         Assert.Equal(new[] { "BuyBonusIngameWindow" }, Windows());
         Do("tap BuyButton");
