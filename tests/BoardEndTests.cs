@@ -47,11 +47,9 @@ public class BoardEndTests : BoardWorld
         Assert.True(Player.RunUntil(() => Application.loadedLevelName == "menu", 10f));
         Assert.Equal(UserDataHolder.GetPlayerExp().ToString(), Label("PlayerExpLabel"));
         Assert.True(UserDataHolder.GetPlayerExp() >= score);
-        Player.RunUntil(() => Host.Web.Events.Exists(e => e.Contains("\"event\":\"lose game\"")), 5f);
-        string[] events;
-        lock (Host.Web.Events) events = Host.Web.Events.ToArray();
-        Assert.Contains(events, e => e.Contains("\"event\":\"get extra moves\"") && e.Contains("\"coin_operations\":200"));
-        Assert.Contains(events, e => e.Contains("\"event\":\"lose game\""));
+        Player.RunUntil(() => Events().Any(e => e.Contains("\"event\":\"lose game\"")), 5f);
+        Assert.Contains(Events(), e => e.Contains("\"event\":\"get extra moves\"") && e.Contains("\"coin_operations\":200"));
+        Assert.Contains(Events(), e => e.Contains("\"event\":\"lose game\""));
         Start();
         Assert.Equal(UserDataHolder.GetPlayerExp().ToString(), Label("PlayerExpLabel"));
         Assert.Equal("4", Label("livesCount"));

@@ -97,11 +97,9 @@ public class BackgroundJobsTests : PlayerWorld
     public void StartUpAndLevelStartEventsReachTheTrackerWithTheDeviceFields()
     {
         Do("tap PlayButton", "wait 1");
-        Player.RunUntil(() => Host.Web.Events.Count >= 3, 5f);
-        string[] events;
-        lock (Host.Web.Events) events = Host.Web.Events.ToArray();
-        Assert.Contains(events, e => e.Contains("\"event\":\"run\""));
-        string start = events.Single(e => e.Contains("\"event\":\"new game\""));
+        Player.RunUntil(() => Events().Length >= 3, 5f);
+        Assert.Contains(Events(), e => e.Contains("\"event\":\"run\""));
+        string start = Events().Single(e => e.Contains("\"event\":\"new game\""));
         Assert.Contains("\"device_model\":\"Stand-in device\"", start);
         Assert.Contains("\"balance_attempts\":4", start);
         Assert.Contains("\"event_id\":\"2.4\"", start);

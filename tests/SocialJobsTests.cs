@@ -36,8 +36,9 @@ public class SocialJobsTests : PlayerWorld
         }
         Assert.Equal(network, AppController.GetInstance().SocialWorker.GetCurrentType());
         Assert.DoesNotContain(Object.FindObjectsOfType<TextMesh>(), t => t.name == "LoginLabel");
-        Assert.True(Player.RunUntil(() => Host.Game.Requests.Contains("authentication/start") && Object.FindObjectsOfType<TextMesh>().Count(t => t.name == "LevelNumber" && t.text != "") == 2, 10f));
-        Assert.Equal(new[] { "1", "2" }, Object.FindObjectsOfType<TextMesh>().Where(t => t.name == "LevelNumber" && t.text != "").Select(t => t.text).ToArray());
+        string[] FriendsLevels() => Object.FindObjectsOfType<TextMesh>().Where(t => t.name == "LevelNumber" && t.text != "").Select(t => t.text).ToArray();
+        Assert.True(Player.RunUntil(() => Host.Game.Requests.Contains("authentication/start") && FriendsLevels().Length == 2, 10f));
+        Assert.Equal(new[] { "1", "2" }, FriendsLevels());
         Assert.True(PlayerPrefs.HasKey(key));
         Assert.Equal(network, PlayerPrefsSaver.ReadSocialData().Type);
     }

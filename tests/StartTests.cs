@@ -43,6 +43,12 @@ public abstract class PlayerWorld : IDisposable
         return UnityEngine.Object.FindObjectsOfType<BaseWindow>().Select(w => w.GetType().Name).ToArray();
     }
 
+    /// <summary>The tracker's events so far, copied under the web stand-in's lock as its requests add to them.</summary>
+    protected string[] Events()
+    {
+        lock (Host.Web.Events) return Host.Web.Events.ToArray();
+    }
+
     protected void Do(params string[] commands)
     {
         foreach (string c in commands) { Assert.True(Host.Command(c), c); Player.Run(0.3f); }
