@@ -108,7 +108,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 	{
 		Dictionary<string, string> args = new Dictionary<string, string> ();
 		args.Add ("application_key", _publicKey);
-		args.Add ("access_token", _accessToken);
+		args.Add ("access_token", accessToken);
 		string url = PrepareRequset ("users.getCurrentUser", args);
 		
 		HttpRequest request = new HttpRequest ();
@@ -774,7 +774,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 
 		private const string ACCESS_TOKEN_KEY = "access_token";
 		private const string REFRESH_TOKEN_KEY = "refresh_token";
-		private const string TOKEN_TYPE_KEY = "user_id";
+		private const string TOKEN_TYPE_KEY = "token_type";
 
 		public string access_token;
 		public string token_type;

@@ -75,6 +75,17 @@ public class SocialJobsTests : PlayerWorld
         Assert.Equal(SocialNetworkType.VK, AppController.GetInstance().SocialWorker.GetCurrentType());
     }
 
+    [Fact]
+    public void ARememberedOkSessionIsCheckedWithItsOwnTokenWhenThePlayerLogsInAgain()
+    {
+        LogIn("tap LanguageButton1", "tap FacebookButton", "tap OKButton");
+        string session = PlayerPrefs.GetString("OK");
+        Start();
+        Do("tap RandomFriendButton", "tap OKButton");
+        Assert.True(Player.RunUntil(() => AppController.GetInstance().SocialWorker.IsLogined(), 10f));
+        Assert.Equal(session, PlayerPrefs.GetString("OK"));
+    }
+
     [Theory]
     [InlineData(SocialNetworkType.Facebook)]
     [InlineData(SocialNetworkType.VK)]
