@@ -552,9 +552,9 @@ public class SocialWorker : MonoBehaviour
 				LoginResponse loginResponse = new LoginResponse();
 				loginResponse.Text = "syncronization already started";
 				// This reuses the no-internet code even though the cause is a sync already in
-				// progress. Listeners only see false from OnSyncFinished.
+				// progress. The running sync keeps its flag and alone reports to OnSyncFinished.
 				loginResponse.Code = CODE_NO_INTERNET;
-				OnQueryFailed(SyncroinizationFinishedCallback, loginResponse, true);
+				OnQueryFailed(EmptyLoginCallback, loginResponse, true);
 			}
 		}
 		else

@@ -86,6 +86,20 @@ public class SocialJobsTests : PlayerWorld
         Assert.Equal(session, PlayerPrefs.GetString("OK"));
     }
 
+    [Fact]
+    public void ASyncAskedForWhileOneRunsLeavesTheRunningOneToReport()
+    {
+        LogIn("tap FacebookButton");
+        SocialWorker social = AppController.GetInstance().SocialWorker;
+        System.Collections.Generic.List<bool> finished = new System.Collections.Generic.List<bool>();
+        social.OnSyncFinished += finished.Add;
+        social.StartSyncroinzation();
+        social.StartSyncroinzation();
+        Assert.True(Player.RunUntil(() => finished.Count > 0, 10f));
+        Player.Run(1f);
+        Assert.Equal(new[] { true }, finished);
+    }
+
     [Theory]
     [InlineData(SocialNetworkType.Facebook)]
     [InlineData(SocialNetworkType.VK)]
