@@ -66,19 +66,20 @@
                 yield break;
             }
 
-            if ((string.IsNullOrEmpty(www.error)) && (www.texture != null))
+            Texture2D texture = www.texture;
+            if ((string.IsNullOrEmpty(www.error)) && (texture != null))
             {
                 // Only when write is true is the result cached; otherwise each call downloads
                 // again.
                 if (write)
                 {
-                    byte[] bbb = www.texture.EncodeToPNG();
+                    byte[] bbb = texture.EncodeToPNG();
                     using (FileStream file = new FileStream(path, FileMode.Create))
                     {
                         file.Write(bbb, 0, bbb.Length);
                     }
                 }
-                FireOnAvatarLoadedEvent(www.texture, id);
+                FireOnAvatarLoadedEvent(texture, id);
 
             }
             else
@@ -108,8 +109,8 @@
 
         public static bool IsGif(string url)
         {
-            // Throws for URLs shorter than 4 characters; the check is case sensitive.
-            string temp = url.Substring(url.Length - 4, 4);
+            // URLs shorter than 4 characters are not GIFs; the check is case sensitive.
+            string temp = url.Length < 4 ? url : url.Substring(url.Length - 4, 4);
             if (temp == ".gif")
                 return true;
             return false;

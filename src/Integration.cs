@@ -87,7 +87,7 @@ public class Integration : MonoBehaviour {
 			AddAdapter (type);
 		}
 
-		// When no adapter can be made, the callback is never invoked.
+		// When no adapter can be made, the callback gets the not-logged-in response.
 		if (CheckAdapter ()) {
 			_instance.adapter.Logout ((BaseResponse result) => {
 				// Destroy is deferred to frame end and the field is not cleared here; CheckAdapter
@@ -95,6 +95,8 @@ public class Integration : MonoBehaviour {
 				Destroy (_instance.adapter);
 				callback (result);
 			});
+		} else {
+			callback (defaultNoLoginedResponse);
 		}
 	}
 

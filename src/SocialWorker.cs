@@ -404,6 +404,10 @@ public class SocialWorker : MonoBehaviour
 			{
 				_friendsProgress.Clear();
 			}
+			if (_friendsScores != null)
+			{
+				Array.Clear(_friendsScores, 0, _friendsScores.Length);
+			}
 			_userProfile = null;
 			SocketWorker.CloseConnection();
 			ViralController.ReportClearFriends();

@@ -258,9 +258,12 @@ public class VkGroupsWindow : BaseWindow
     private void OnGroupEntered(HttpResponse res)
     {
         // Membership is re-queried so the labels switch to "Перейти". The success message is shown
-        // whatever the response type.
+        // only when the request succeeded.
         CheckIsMember();
-        InfoWindow win = _windowsController.ShowWindow(WindowType.Info) as InfoWindow;
-        win.Init("Информация", "Вы успешно вступили в группу");
+        if (res.Type == HttpResponseType.Success)
+        {
+            InfoWindow win = _windowsController.ShowWindow(WindowType.Info) as InfoWindow;
+            win.Init("Информация", "Вы успешно вступили в группу");
+        }
     }
 }

@@ -168,5 +168,9 @@ public class SocialJobsTests : PlayerWorld
         File.WriteAllBytes(cached, png);
         Start();
         Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<FriendNode>().Any(n => n.ImageRenderer.material.mainTexture is Texture t && t.width == 16), 10f));
+        AppController.GetInstance().SocialWorker.Logout(() => { });
+        Player.Run(1f);
+        Object.FindObjectOfType<FriendPanel>().RefreshPanel();
+        Assert.All(Object.FindObjectsOfType<FriendNode>(), n => Assert.True(n.DefaultAvatar.activeSelf, n.name + " shows nothing"));
     }
 }
