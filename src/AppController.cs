@@ -171,9 +171,9 @@ public class AppController : MonoBehaviour
         if ((!string.IsNullOrEmpty(lastScheduled)) && (prevSpan > 0))
         {
 
-            // Parses the custom format written below; DateTime.Parse can throw if that string does
-            // not parse under the current culture.
-            DateTime now = DateTime.Parse(lastScheduled);
+            // Parses the custom format written below; both sides use the invariant culture, so the
+            // device's own date and time separators do not matter.
+            DateTime now = DateTime.Parse(lastScheduled, System.Globalization.CultureInfo.InvariantCulture);
             TimeSpan timeSpan = DateTime.Now - now;
 
             if (timeSpan.TotalHours < 24)
@@ -210,7 +210,7 @@ public class AppController : MonoBehaviour
                         string title = "CandyBoom";
                         string message = "Bingo! All lives are restored, come back and play!";
                         LocalNotificationManager.SendOnShotNotification(pushLives, title, message);
-                        PlayerPrefs.SetString("LastNotification", System.DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss"));
+                        PlayerPrefs.SetString("LastNotification", System.DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                         PlayerPrefs.SetInt("prevSpan", pushLives);
                     }
                     else

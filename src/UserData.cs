@@ -80,11 +80,11 @@ public class UserData {
 		WheelLastDay = DateTime.Today.AddDays(-1).ToString("d");
 		Unlimited = string.Empty;
 		VisitTime = string.Empty;
-		SpecialActionTime = DateTime.Now.ToString(TIME_PATTERN);
+		SpecialActionTime = DateTime.Now.ToString(TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
 		ExtraMovesGift = 0;
 		// The season count is fixed here. It also caps how many seasons ReadFormJson accepts.
 		Seasons = new PlayerData.Season[26];
-		LiveTime = DateTime.Now.ToString(TIME_PATTERN);
+		LiveTime = DateTime.Now.ToString(TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
 		Coins = 1500;
 		DayGift = 0;
 		CrossPromoToken = false;

@@ -60,7 +60,7 @@ public class UserDataHolder
             // false, so no new offer starts.
             if(IsLastOfferReady())
             {
-                var lastDate = DateTime.Parse(_userData.PrevOfferStartTime);
+                var lastDate = DateTime.Parse(_userData.PrevOfferStartTime, System.Globalization.CultureInfo.InvariantCulture);
                 var diff = DateTime.Now - lastDate;
                 // A start time in the future (the clock went back) leaves every flag as it was.
                 if(diff.TotalSeconds > 0)
@@ -138,7 +138,7 @@ public class UserDataHolder
 
         // CalcualteTimeOffer and IsLastOfferReady read this string back with DateTime.Parse, so
         // the format must stay parseable by them.
-        _userData.PrevOfferStartTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+        _userData.PrevOfferStartTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         _offerTimer = 0;
         FireOnOffersStatusChanges();
     }
@@ -191,7 +191,7 @@ public class UserDataHolder
         {
             return true;
         }
-        var lastDate = DateTime.Parse(_userData.LastOfferPurchaseTime);
+        var lastDate = DateTime.Parse(_userData.LastOfferPurchaseTime, System.Globalization.CultureInfo.InvariantCulture);
         var diff = DateTime.Now - lastDate;
         // The first check is implied by the second; an offer purchase counts as ready only after
         // more than 24 hours.
@@ -227,7 +227,7 @@ public class UserDataHolder
         _firstOffer = false;
         _secondOffer = false;
         _vipOffer = false;
-        _userData.LastOfferPurchaseTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+        _userData.LastOfferPurchaseTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         CalcualteTimeOffer();
         FireOnOffersStatusChanges();
     }
@@ -1049,19 +1049,19 @@ public class UserDataHolder
     {
         if (!string.IsNullOrEmpty(_userData.CrossPromoTime))
         {
-            var date = DateTime.Parse(_userData.CrossPromoTime);
+            var date = DateTime.Parse(_userData.CrossPromoTime, System.Globalization.CultureInfo.InvariantCulture);
             if ((DateTime.Now - date).TotalMinutes >= 1440)
             {
                 _userData.CrossPromoToken = false;
                 _userData.CrossPromoGoodiesToken = false;
-                _userData.CrossPromoTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+                _userData.CrossPromoTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         else
         {
             _userData.CrossPromoToken = false;
             _userData.CrossPromoGoodiesToken = false;
-            _userData.CrossPromoTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+            _userData.CrossPromoTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
         WriteUserData();
     }
@@ -1070,7 +1070,7 @@ public class UserDataHolder
     {
         if (_userData.Lives < 5)
         {
-            DateTime date = DateTime.Parse(_userData.LiveTime);
+            DateTime date = DateTime.Parse(_userData.LiveTime, System.Globalization.CultureInfo.InvariantCulture);
             TimeSpan diff = DateTime.Now - date;
             // Number of whole 30-minute (1800 s) refill periods since LiveTime; for example, 4000
             // s gives 2. It is computed before the negative-clock correction below, so a clock set
@@ -1085,7 +1085,7 @@ public class UserDataHolder
             {
                 Debug.Log(date);
                 date += diff;
-                _userData.LiveTime = date.ToString("yyyy.MM.dd HH:mm:ss");
+                _userData.LiveTime = date.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                 diff = DateTime.Now - date;
                 Debug.Log(date);
             }
@@ -1106,7 +1106,7 @@ public class UserDataHolder
                 // to now, so the partial period keeps counting. For example, 4000 s elapsed moves
                 // LiveTime forward 3600 s and leaves 400 s toward the next life.
                 var finalTime = date.Add(new TimeSpan(0, 0, remains*1800));
-                _userData.LiveTime = finalTime.ToString("yyyy.MM.dd HH:mm:ss");
+                _userData.LiveTime = finalTime.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
                 if (count > 0)
                 {
@@ -1162,7 +1162,7 @@ public class UserDataHolder
     {
         if (!string.IsNullOrEmpty(_userData.VisitTime))
         {
-            var date = DateTime.Parse(_userData.VisitTime);
+            var date = DateTime.Parse(_userData.VisitTime, System.Globalization.CultureInfo.InvariantCulture);
             var span = DateTime.Now - date;
 
             // A visit more than one day later resets the gift and unused extra moves. Returning
@@ -1187,7 +1187,7 @@ public class UserDataHolder
                 {
                     _userData.DayGift = 0;
                 }
-                _userData.VisitTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+                _userData.VisitTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         else
@@ -1195,7 +1195,7 @@ public class UserDataHolder
             // The first visit only records the time and keeps DayGift at its stored value. This
             // method does not write, so the change is saved by a later write, such as the one in
             // CalculateCrossPromo.
-            _userData.VisitTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+            _userData.VisitTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -1220,7 +1220,7 @@ public class UserDataHolder
             _fakeLives = _userData.Lives;
             if (_userData.Lives == 5)
             {
-                _userData.LiveTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+                _userData.LiveTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             }
             if (AppController.GetInstance().currentLevelVersion == LevelType.Normal)
             {
@@ -1261,7 +1261,7 @@ public class UserDataHolder
     /// </summary>
     public static float GetLiveTimeSpan()
     {
-        var date = DateTime.Parse(_userData.LiveTime);
+        var date = DateTime.Parse(_userData.LiveTime, System.Globalization.CultureInfo.InvariantCulture);
         var span = DateTime.Now - date;
 
         var countSpan = (5 - _userData.Lives)*30*60 - (float) span.TotalSeconds;
@@ -1275,7 +1275,7 @@ public class UserDataHolder
     /// </summary>
     public static float GetNextLiveTimeSpan()
     {
-        var date = DateTime.Parse(_userData.LiveTime);
+        var date = DateTime.Parse(_userData.LiveTime, System.Globalization.CultureInfo.InvariantCulture);
         var span = DateTime.Now - date;
 
         var countSpan = 1800 - (float)span.TotalSeconds;

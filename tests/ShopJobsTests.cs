@@ -91,12 +91,22 @@ public class LivesJobsTests : PlayerWorld
         Assert.Equal("5", Label("livesCount"));
     }
 
-    [Fact]
-    public void WithNoLivesPlayOpensTheCountdownWhoseButtonOpensTheLivesPage()
+    /// <summary>Also on a device whose culture writes times with dots, as id-ID does.</summary>
+    [Theory]
+    [InlineData("")]
+    [InlineData("id-ID")]
+    public void WithNoLivesPlayOpensTheCountdownWhoseButtonOpensTheLivesPage(string culture)
+    {
+        System.Globalization.CultureInfo device = System.Globalization.CultureInfo.CurrentCulture;
+        if (culture != "") System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(culture);
+        try { NoLivesCountdown(); } finally { System.Globalization.CultureInfo.CurrentCulture = device; }
+    }
+
+    void NoLivesCountdown()
     {
         UserData saved = PlayerPrefsSaver.ReadUserData();
         saved.Lives = 0;
-        saved.LiveTime = System.DateTime.Now.AddMinutes(-10).ToString(UserData.TIME_PATTERN);
+        saved.LiveTime = System.DateTime.Now.AddMinutes(-10).ToString(UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
         PlayerPrefsSaver.WriteUserData(saved);
         Start();
         Assert.Matches("^19:5\\d$", Label("livesTimer"));
