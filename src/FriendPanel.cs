@@ -77,6 +77,10 @@ public class FriendPanel : MonoBehaviour
 
         AppController.GetInstance().AvatarLoader.OnAvatarLoaded += OnAvatarLoaded;
         RandomFriendButton.OnClickUIItem += OnRandomFriendButtonPressed;
+
+        // A panel shown again restarts the avatar rotation that hiding it stopped.
+        if (_currentData != null)
+            RefreshPanel();
     }
 
     private void OnDisable()
@@ -91,6 +95,8 @@ public class FriendPanel : MonoBehaviour
 
         AppController.GetInstance().AvatarLoader.OnAvatarLoaded -= OnAvatarLoaded;
         RandomFriendButton.OnClickUIItem -= OnRandomFriendButtonPressed;
+        StopAllCoroutines();
+        _isRandomAvatarLoadingStarted = false;
     }
 
     private void OnFriendButtonPressed(tk2dUIItem obj)

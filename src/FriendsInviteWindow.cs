@@ -166,10 +166,9 @@ public class FriendsInviteWindow : BaseWindow {
         // Integer division truncates toward zero: slots 0 and -1 share y 210, slots -2 and -3 give
         // y 55, stepping 155 per row.
         int y = 210 + 155*(countOnPage/2);
-        node.transform.localPosition = new Vector3(x, y);
-        // The local position is set before parenting, so it is read in world space before
-        // reparenting.
+        // The node is parented first, so the local position is taken inside the container.
         node.transform.parent = parent;
+        node.transform.localPosition = new Vector3(x, y);
         return node;
     }
 

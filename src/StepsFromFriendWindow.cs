@@ -6,8 +6,8 @@ public class StepsFromFriendWindow : BaseFriendHelpWindow
     private Action<bool> _callback;
 
     /// <summary>
-    /// If no helper friend is found for the season, the window closes at once. The callback is not
-    /// stored yet, so the caller is never notified.
+    /// If no helper friend is found for the season, the window closes at once and tells the caller
+    /// false.
     /// </summary>
     public void Init(Action<bool> callback, int season)
     {
@@ -17,6 +17,7 @@ public class StepsFromFriendWindow : BaseFriendHelpWindow
         }
         else
         {
+            _callback = callback;
             CloseWindow(false);
         }
     }

@@ -158,6 +158,18 @@ public class SocialJobsTests : PlayerWorld
     }
 
     [Fact]
+    public void TheRandomFriendsAvatarKeepsTurningAfterThePanelIsHiddenAndShown()
+    {
+        LogIn("tap FacebookButton");
+        FriendPanel panel = Object.FindObjectOfType<FriendPanel>();
+        Assert.True(Player.RunUntil(() => panel.RandomPersonAvatar.enabled, 10f));
+        panel.gameObject.SetActive(false);
+        panel.RandomPersonAvatar.enabled = false;
+        panel.gameObject.SetActive(true);
+        Assert.True(Player.RunUntil(() => panel.RandomPersonAvatar.enabled, 10f), "the avatar stopped turning");
+    }
+
+    [Fact]
     public void FriendsAvatarsAreCachedAndReadFromTheCacheNextTime()
     {
         LogIn("tap FacebookButton");
