@@ -18,9 +18,8 @@ public class BuyLivesWindow : BaseWindow
 		_sw = AppController.GetInstance().SocialWorker;
 		if(_isLivesUnavaliable)
 		{
-		       // Destroy gets the tk2dUIItem component, not its GameObject, so the button object
-		       // itself stays in the scene.
-		       Destroy(RestoreButton);
+		       // The button's whole object goes, not only its tk2dUIItem component.
+		       Destroy(RestoreButton.gameObject);
 		}
 	}
 

@@ -22,6 +22,7 @@
 
         private void OnEnable()
         {
+            RefreshCoinsText();
             CoinsButton.OnClickUIItem += OnCoinsButtonPressed;
             UserDataHolder.OnCoinsChanged += OnCoinsChanged;
         }

@@ -38,7 +38,8 @@ public class DeviceIdBridge : MonoBehaviour {
 	}
 
 	public void Dispose() {
-		_javaObject.Dispose();
+		if (_javaObject != null)
+			_javaObject.Dispose();
 	}
 
 	public string GetAndroidID() {

@@ -61,6 +61,12 @@ public class InviteWindow : BaseWindow {
         // The social worker is resolved here because Start reads it, and OnEnable runs before
         // Start.
         FindSocialWorker();
+        // Nodes made by Start get their click handlers back when the window is shown again.
+        if (_nodes != null) {
+            foreach (FriendInviteNode node in _nodes) {
+                node.ActionButton.OnClickUIItem += ActionButton_OnClickUIItem;
+            }
+        }
     }
 
     void OnDisable() {

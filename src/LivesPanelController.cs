@@ -191,6 +191,10 @@
                     tk2dUIAudioManager.Instance.Play(RestoreLifeClip);
                 }
             }
+            else
+            {
+                _prevLives = GetLivesData();
+            }
 
             if (GetLivesData() == 0)
             {

@@ -141,6 +141,7 @@ public class MenuGUIController : PreloaderController {
 
                 var reader = new System.IO.StreamReader(savePath);
                 var gameSettingsString = reader.ReadToEnd();
+                reader.Close();
 
                 UserDataHolder.TransferSaveFromOldCandyBoom(gameSettingsString);
             }

@@ -48,6 +48,7 @@ public class ShareIndication : MonoBehaviour
     public void OnShareFinished(bool result)
     {
         ProgressGroup.SetActive(false);
+        _addAlpha = false;
 
         if (result)
         {

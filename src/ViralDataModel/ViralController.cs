@@ -170,8 +170,9 @@ public class ViralController
 	
 	public static void ClearFriendHelper ()
 	{
-		// Unlike the constructor, this leaves slot 0 empty, so season 0 loses the mermaid helper.
+		// As in the constructor, slot 0 keeps the mermaid helper.
 		_data.FriendHelperData = new string[26];	
+		_data.FriendHelperData [0] = MERMAID_HELPER;
 		PlayerPrefsSaver.WriteViralData (_data);
 	}
 	#endregion
