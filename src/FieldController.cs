@@ -787,11 +787,15 @@ public class FieldController : MonoBehaviour {
 					// curJ ends at the lowest empty cell below the item. Only null cells count as
 					// empty, so any item below, including a Hole, stops the fall at the first null
 					// above it.
-					for (var itemJ = i; itemJ < 8; ++itemJ)
+					for (var itemJ = i + 1; itemJ < 8; ++itemJ)
 					{
 						if (_mainField[j, itemJ] == null)
 						{
 							curJ = itemJ;
+						}
+						else
+						{
+							break;
 						}
 					}
 
@@ -915,10 +919,12 @@ public class FieldController : MonoBehaviour {
 		}
 
 		// The step is reported only when no mix started. A mix ends through OnFieldMixed, which
-		// returns here after clearing any matches it caused.
+		// returns here after clearing any matches it caused, and the player's mark waits for it.
 		if (!HintOrMix())
+		{
 			TaskController.ReportStepFinished(!_isWasStepByPlayer);
-		_isWasStepByPlayer = false;
+			_isWasStepByPlayer = false;
+		}
 	}
 
 	/// <summary>
@@ -1063,6 +1069,8 @@ public class FieldController : MonoBehaviour {
 		{
 			if (!listAddedH.Contains(listH))
 			{
+				// Each cross takes only the vertical runs through its own row.
+				listChosenV.Clear();
 				var isFound = false;
 
 				BaseItem centralItem = null;

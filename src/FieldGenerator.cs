@@ -379,14 +379,14 @@ public class FieldGenerator : MonoBehaviour
     }
 
     /// <summary>
-    /// Every colour is equally likely, but it picks among the first N indices, with N the count of
-    /// nonzero chances, and not among the nonzero ones themselves. Example: chances 0, 5, 5 give
-    /// red or green, so blue is never picked.
+    /// Every colour with a nonzero chance is equally likely. Example: chances 0, 5, 5 give the
+    /// second or third colour, never the first.
     /// </summary>
     private ItemType GetEqualRandomizedItem()
     {
         int value = _chances.Count(x => x > 0);
-        return GetItemTypeFromIndex(UnityEngine.Random.Range(0, value));
+        int[] enabled = Enumerable.Range(0, _chances.Length).Where(x => _chances[x] > 0).ToArray();
+        return GetItemTypeFromIndex(value > 0 ? enabled[UnityEngine.Random.Range(0, value)] : 0);
     }
 
     private int _newItemCounter = 0;

@@ -120,11 +120,12 @@ public class FieldParticlesController : MonoBehaviour
     /// <summary>
     /// Starts the shake and emits two large explosion particles plus 50 bubbles. The callback is
     /// stored at the end, but Update can read it no earlier than the next frame, so the order is
-    /// harmless. Calling this again mid-shake re-records parents, and those are now ShakePoint.
+    /// harmless. Calling this again mid-shake keeps the parents recorded by the first call.
     /// </summary>
     public void ShowEchinusEffect(ItemCoords coords, Action callback)
     {
-        PrepareTransforms();
+        if (!_isShake)
+            PrepareTransforms();
         _isShake = true;
         var pos = GetPostitionByItemCoords(coords);
         // Moves the explosion 50 units toward the camera on z, presumably to draw it in front of

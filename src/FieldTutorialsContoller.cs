@@ -185,6 +185,10 @@ public class FieldTutorialsContoller : MonoBehaviour
                     StartCoroutine(WaitAndHideYourselfGroup());
                     _isTutorialComplete = true;
                 }
+                else
+                {
+                    _isTutorialComplete = true;
+                }
             }
             else
             {

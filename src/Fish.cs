@@ -174,6 +174,11 @@ public class Fish : SelectableItem
 				sprite = "orange";
 				break;
 			}
+			case ItemType.FishWhite:
+			{
+				sprite = "white";
+				break;
+			}
 		}
 		
 		MainSprite.renderer.enabled = true;
@@ -224,13 +229,14 @@ public class Fish : SelectableItem
 	IEnumerator PerformDamage(bool asCenter)
 	{
 		bool destroy = false;
-		// A centre hit reports the goal but leaves _destroyReported unset and keeps the sprite
-		// visible. The item is not destroyed.
+		// A centre hit reports the goal once and keeps the sprite visible. The item is not
+		// destroyed.
 		if (asCenter)
 		{
             if (!_destroyReported)
             {
 				MyFieldController.TaskController.ReportFishDestroyed(this);
+				_destroyReported = true;
             }
         }
         else

@@ -18,9 +18,11 @@ public class Hoop : MonoBehaviour {
     private bool _isUsePointPassed;
 
     /// <summary>
-    /// Unlike Dolphin, the flags are never cleared here, so after a first use both stay true.
+    /// As in Dolphin, both flags are cleared, so each use waits for its own impact and tile.
     /// </summary>
     public void Use(Action onEndUse, Action onStartUse) {
+        _isTileDestroyed = false;
+        _isUsePointPassed = false;
         RunHoop(onEndUse, onStartUse);
     }
 

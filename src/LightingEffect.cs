@@ -251,14 +251,20 @@ public class LightingEffect : MonoBehaviour {
     }
 
     public void Play(){
-        // Calls made while the effect is playing are ignored. Fresh meshes are made for every run.
+        // Calls made while the effect is playing are ignored. Fresh meshes replace the last run's,
+        // and the beams hidden at its end are shown again.
         if (_isPlayed == false) {
             _isPlayed = true;
+            Destroy(LeftBeam.mesh);
+            Destroy(RightBeam.mesh);
+            Destroy(MainBeam.mesh);
+            Destroy(Back.mesh);
             LeftBeam.mesh = new Mesh();
             RightBeam.mesh = new Mesh();
             MainBeam.mesh = new Mesh();
             Back.mesh = new Mesh();
             GetComponent<MeshRenderer>().enabled = true;
+            EnableRenderers(true);
             // Needs a tk2dSpriteAnimator on the same object, fetched in Start.
             RightBeamtk2d.Play("LightHorizontal");
             _currentColor = _defaultColor;

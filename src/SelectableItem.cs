@@ -156,7 +156,7 @@ public class SelectableItem : MovingItem
 					{
 						MainSprite.scale = new Vector3(1, 1, 0);
 						_isSwapAnimation = false;
-						transform.localPosition = new Vector3(transform.localPosition.x,transform.localPosition.y, 1);
+						transform.localPosition = new Vector3(transform.localPosition.x,transform.localPosition.y, 0);
 					}
 				}
 			}

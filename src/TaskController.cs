@@ -747,6 +747,7 @@ public class TaskController : MonoBehaviour
 		}
 		else
 		{
+			_isLoose = true;
 			FireOnLevelLooseEvent();
 			AppController.GetInstance().WindowsController.ShowWindow(WindowType.LooseLevel);
 		}

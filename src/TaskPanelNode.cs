@@ -12,6 +12,7 @@ public class TaskPanelNode : MonoBehaviour
     public void Init(TaskType type, int value)
     {
         gameObject.SetActive(true);
+        taskIcon.SetSprite(GetTaskSpriteName(type));
         RefreshText(value);
         // The world position is cached here for GetPos. It goes stale whenever the panel moves,
         // until RefreshPos is called.

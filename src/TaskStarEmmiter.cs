@@ -33,6 +33,7 @@ public class TaskStarEmmiter : MonoBehaviour {
 
         _callback = callback;
         _starsCounter = starsConut;
+        _isEnded = false;
 
         InitScoresPerStar();
         StartCoroutine(EmmitStars(starsConut, timeDelta));
@@ -73,8 +74,7 @@ public class TaskStarEmmiter : MonoBehaviour {
             TaskController.ReportStarDeleted(_scorePerStar);
         }
         _starsCounter--;
-        // _isEnded stops the callback from running twice. It is never reset, so a second
-        // StartEmmision on the same emitter never calls back.
+        // _isEnded stops the callback from running twice; each StartEmmision clears it.
         if (_starsCounter == 0 && !_isEnded) {
             _callback();
             _isEnded = true;

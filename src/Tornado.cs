@@ -12,9 +12,8 @@ public class Tornado : MonoBehaviour {
 
     public void Activate(Action callback) {
         this.gameObject.SetActive(true);
-        // The field-mixed flag is already set to true here, so completion depends only on the
-        // timer.
-        _isFieldMixed = true;
+        // Completion waits for both the timer and the field's report that it has been mixed.
+        _isFieldMixed = false;
         _callback = callback;
         _isRotationDone = false;
     }

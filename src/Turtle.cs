@@ -60,14 +60,14 @@ public class Turtle : SelectableItem
 		yield return new WaitForSeconds(0.1f);
 		_canDamage = true;
 		// Stages 1 and 2 only animate, and the third hit destroys the turtle. No task goal is
-		// reported.
+		// reported. A second hit in the same window reports as damage only.
 		if (_curStage <= 2)
 		{
 			_currentDestroyer.OnSingleTileDamaged(this, false);
 		}
 		else
 		{
-			_currentDestroyer.OnSingleTileDamaged(this, true);
+			_currentDestroyer.OnSingleTileDamaged(this, !_destroyReported);
 			
 			if (!_destroyReported)
 			{

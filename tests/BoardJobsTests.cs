@@ -31,6 +31,7 @@ public class BoardJobsTests : BoardWorld
         Assert.True(back[0, 0] is Jar && back[6, 3] is Jar && back[1, 3] == null);
         Assert.Equal(17, Moves);
         Assert.Equal("2", Label("taskText"));
+        Assert.Contains(Object.FindObjectsOfType<tk2dSprite>(), s => s.spriteName == "taskJar");
         Swap(2, 0, 3, 0);
         Assert.Equal("1", Label("taskText"));
     }
@@ -49,6 +50,28 @@ public class BoardJobsTests : BoardWorld
         Assert.True(Points >= 15 && Points % 5 == 0);
         Assert.NotEqual("RRRBPOYG", Row(0));
         Assert.DoesNotContain(Field.Cast<BaseItem>(), i => i == null);
+    }
+
+    [Fact]
+    public void TilesAboveAHoleStopOnItWhileTheCellsBelowAreRefilled()
+    {
+        string[] rows = (string[])Plain.Clone();
+        rows[3] = "ypHygbpo";
+        rows[5] = "rrbrpoyg";
+        Play(rows);
+        BaseItem above = Field[2, 2];
+        Swap(2, 5, 3, 5);
+        Assert.Same(above, Field[2, 2]);
+        Assert.Equal(ItemType.Hole, Field[2, 3].Type);
+        Assert.DoesNotContain(Field.Cast<BaseItem>(), i => i == null);
+    }
+
+    [Fact]
+    public void OneSwapMakingTwoCrossesMakesTwoCrossSpecials()
+    {
+        Play(new[] { "rrbypoyg", "gbrroygb", "byprygbp", "yrrgrggo", "poyggpoy", "oygbgoyg", "ygbpoygb", "gbpoygbp" });
+        Swap(3, 3, 4, 3);
+        Assert.Equal(2, Specials(FigureType.Cross));
     }
 
     static readonly string[] NoMove = {
