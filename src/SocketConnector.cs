@@ -83,6 +83,7 @@ public class SocketConnector : MonoBehaviour {
 			if (_requestStarted) {
 				callback(ANOTHER_REQUEST);
 			} else {
+		_requestStarted = true;
 		Connect((bool connected) => {
 			if (connected) {
 				byte[] messageData = PrepareMessage(jsonMessage);
@@ -96,9 +97,11 @@ public class SocketConnector : MonoBehaviour {
 				} catch (Exception ex) {
 					CloseConnection();
 					Debug.LogException(ex);
+					_requestStarted = false;
 					callback(NO_CONNECTION_RESULT);
 				}
 			} else {
+				_requestStarted = false;
 				callback(NO_CONNECTION_RESULT);
 			}
 		});
@@ -245,6 +248,10 @@ public class SocketConnector : MonoBehaviour {
 			_timer += .1f;
 			if (_timer > TIMEOUT) {
 				_timer = 0;
+				// The late reply must not be read as the next one, so the connection is dropped
+				// and the next request starts a new packet.
+				_newPacket = true;
+				CloseConnection();
 				FireCallback(TIMEOUT_RESULT);
 				break;
 			}

@@ -100,7 +100,7 @@ public class SocketWorker : MonoBehaviour
 	}
 	
 	private void OnSyncAuth(string responce) {
-		_isAuthorized = true;	
+		_isAuthorized = IsNormalMessage(responce);
 		
 		if (_syncCallback != null) {
 			_syncCallback(responce);

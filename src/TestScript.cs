@@ -36,7 +36,7 @@ public class TestScript : MonoBehaviour {
 	public string sData;
 
 	public SocketConnector connector;
-	private byte[] _buffer;
+	private byte[] _buffer = new byte[0];
 	private int _packetLength;
 	private Action callback;
 	private IAsyncResult _result;
@@ -278,14 +278,16 @@ public class TestScript : MonoBehaviour {
 		args.Completed += RecieveLengthComplete;
 		byte[] buffer = new byte[4];
 		args.SetBuffer(buffer, 0, buffer.Length);
-		_socket.ReceiveAsync(args);
+		// A receive that completes at once raises no Completed event, so its handler runs here.
+		if (!_socket.ReceiveAsync(args))
+			RecieveLengthComplete(_socket, args);
 	}
 
 	private void RecieveMessage()
 	{
 		int bufferLength = 1024 * 8;
 		// Reads in chunks of at most 8 KB until the remaining packet length is covered; _buffer
-		// must be non-null before this runs.
+		// starts empty.
 		int remainLength = _packetLength - _buffer.Length;
 		if(remainLength > (1024 *8)){
 			bufferLength = 1024 * 8;
@@ -300,7 +302,8 @@ public class TestScript : MonoBehaviour {
 		SocketAsyncEventArgs args = new SocketAsyncEventArgs();
 		args.Completed += RecievePackageComplete;
 		args.SetBuffer(buffer, 0, buffer.Length);
-		_socket.ReceiveAsync(args);
+		if (!_socket.ReceiveAsync(args))
+			RecievePackageComplete(_socket, args);
 	}
 
 	private void RecieveLengthComplete(object sender, SocketAsyncEventArgs e)
@@ -319,15 +322,15 @@ public class TestScript : MonoBehaviour {
 
 	private void RecievePackageComplete(object sender, SocketAsyncEventArgs e)
 	{
-		byte[] copy = new byte[e.Buffer.Length];
-		Debug.Log(e.Buffer.Length);
-		e.Buffer.CopyTo(copy, 0);
+		// Only the bytes this receive filled are appended.
+		byte[] copy = new byte[e.BytesTransferred];
+		Debug.Log(e.BytesTransferred);
+		System.Buffer.BlockCopy(e.Buffer, 0, copy, 0, e.BytesTransferred);
 
 		AppendToBuffer(copy);
 
-		// A receive may fill fewer bytes than the buffer, but the whole buffer is appended, so the
-		// count may run ahead of the real data.
-		if(_buffer.Length < _packetLength)
+		// A zero-byte receive means the peer closed; as in ReadSocket, what arrived is handed on.
+		if(_buffer.Length < _packetLength && e.BytesTransferred > 0)
 		{
 			RecieveMessage();
 		}else 

@@ -39,6 +39,49 @@ public class ServerTests : OnlineWorld
     }
 }
 
+public class GameSocketTests : OnlineWorld
+{
+    static string Auth(string ppid)
+    {
+        AuthenticationMessage auth = new AuthenticationMessage();
+        auth.@params.ppid = ppid;
+        auth.@params.type = "vk_mobile";
+        new SyncHelper().PrepareMessage(new UserData(), auth.@params);
+        auth.method = "authentication/start";
+        return auth.ToJsonString();
+    }
+
+    [Fact]
+    public void ASecondRequestWhileOneRunsIsToldSoAndTheFirstGetsItsReply()
+    {
+        SocketConnector connector = new GameObject("Social").AddComponent<SocketConnector>();
+        connector.Init();
+        string first = null, second = null;
+        connector.Send(Auth("1001"), r => first = r);
+        connector.Send(Auth("1002"), r => second = r);
+        RunUntil(() => first != null && second != null);
+        Assert.Equal(SocketConnector.ANOTHER_REQUEST, second);
+        Assert.Contains("\"ppid\":\"1001\"", first);
+    }
+
+    [Fact]
+    public void AReplyLaterThanTheTimeoutIsNotTakenForTheNextRequestsReply()
+    {
+        SocketConnector connector = new GameObject("Social").AddComponent<SocketConnector>();
+        connector.Init();
+        Game.DelayNextReplyMs = 30000;
+        string first = null, second = null;
+        connector.Send(Auth("1001"), r => first = r);
+        RunUntil(() => first != null, 25f);
+        Assert.Equal(SocketConnector.TIMEOUT_RESULT, first);
+        connector.Send(Auth("1002"), r => second = r);
+        RunUntil(() => second != null);
+        ServerDataModel.SocialPlayerData player = new ServerDataModel.SocialPlayerData();
+        player.ReadFromJson(second);
+        Assert.Equal("1002", player.data.player.ppid);
+    }
+}
+
 public class SocialLoginTests : OnlineWorld
 {
     LoginResponse Login(SocialNetworkType network)

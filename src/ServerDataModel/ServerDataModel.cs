@@ -297,6 +297,7 @@ namespace ServerDataModel
             current_season = jsonObject.ToInt(CURRENT_SEASON_KEY);
             current_level = jsonObject.ToInt(CURRENT_LEVEL_KEY);
             current_level_isBonus = jsonObject.ToBoolean(CURRENT_LEVEL_ISBONUS_KEY);
+            current_level_section = jsonObject.ToString(CURRENT_LEVEL_SECTION_KEY);
             sex = jsonObject.ToInt(SEX_KEY);
             age = jsonObject.ToInt(AGE_KEY);
             transactions = jsonObject.ToInt(TRANSACTIONS_KEY);
@@ -309,6 +310,7 @@ namespace ServerDataModel
             session_refferer = new Object();
             packages = new Packages();
             app_version = jsonObject.ToInt(APP_VERSION_KEY);
+            weekly = jsonObject.ToInt(WEEKLY_KEY);
             enviroment = jsonObject.ToString(ENVIROMENT_KEY);
             JsonObject.JSON unlockedLevelsJson = jsonObject.ToJSON(UNLOCKED_LEVELS_KEY);
             // Keys that are not integers are skipped; a season counts as unlocked only when its

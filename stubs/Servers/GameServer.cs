@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using JArr = System.Text.Json.Nodes.JsonArray;
 using JNode = System.Text.Json.Nodes.JsonNode;
@@ -33,6 +34,9 @@ namespace Servers
         public readonly List<string> Requests = new List<string>();
 
         public int Port { get; private set; }
+
+        /// <summary>Holds the next reply back this many milliseconds, as a slow server would.</summary>
+        public int DelayNextReplyMs;
 
         public GameServer()
         {
@@ -79,6 +83,8 @@ namespace Servers
                         byte[] frame = new byte[4 + data.Length];
                         BinaryPrimitives.WriteUInt32BigEndian(frame, (uint)data.Length);
                         data.CopyTo(frame, 4);
+                        int delay = Interlocked.Exchange(ref DelayNextReplyMs, 0);
+                        if (delay > 0) await Task.Delay(delay);
                         await stream.WriteAsync(frame);
                     }
                 }
