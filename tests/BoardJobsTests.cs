@@ -53,6 +53,14 @@ public class BoardJobsTests : BoardWorld
     }
 
     [Fact]
+    public void RandomCellsTakeOnlyTheColoursTheLevelEnables()
+    {
+        Play(Enumerable.Repeat("........", 8).ToArray(), chances: "[0,1,1,1,1,1,0]");
+        Assert.DoesNotContain(Field.Cast<BaseItem>(), i => i.Type == ItemType.FishRed);
+        Assert.Contains(Field.Cast<BaseItem>(), i => i.Type == ItemType.FishOrange);
+    }
+
+    [Fact]
     public void TilesAboveAHoleStopOnItWhileTheCellsBelowAreRefilled()
     {
         string[] rows = (string[])Plain.Clone();

@@ -12,10 +12,10 @@ public abstract class BoardWorld : PlayerWorld
     readonly string original = Resources.root;
 
     /// <summary>Plays the board: rows top first, letters r g b y p o w for fish, H for a hole; J in the back rows for a jar.</summary>
-    protected void Play(string[] rows, string[] back = null, int moves = 25, string tasks = "{\"jar\":1}", int seed = 1)
+    protected void Play(string[] rows, string[] back = null, int moves = 25, string tasks = "{\"jar\":1}", int seed = 1, string chances = "[1,1,1,1,1,1,0]")
     {
         CopyDirectory(original, resources);
-        string level = "{\"columns\":8,\"rows\":8,\"chances\":[1,1,1,1,1,1,0],\"field\":[" + string.Join(",", rows.Select(r => "\"" + r + "\"")) + "]," +
+        string level = "{\"columns\":8,\"rows\":8,\"chances\":" + chances + ",\"field\":[" + string.Join(",", rows.Select(r => "\"" + r + "\"")) + "]," +
             "\"back\":[" + string.Join(",", (back ?? Enumerable.Repeat("........", 8).ToArray()).Select(r => "\"" + r + "\"")) + "]," +
             "\"tasks\":" + tasks + ",\"moves\":" + moves + ",\"time\":0,\"bronze\":1000,\"silver\":2000,\"gold\":3000}";
         File.WriteAllText(Path.Combine(resources, "Levels", "candyboom.json"), level);
