@@ -68,10 +68,10 @@ public class Integration : MonoBehaviour {
 	}
 
 	public static void Login(LoginOptions options, System.Action<LoginResponse> callback) {
-		// A type absent from Apps keeps any previous adapter, so a login can go to the previously
-		// selected network.
+		// A type absent from Apps is reported as unknown, even while another network's adapter
+		// is kept.
 		AddAdapter (options.SocialNetwork);
-		if (!CheckAdapter ()) {
+		if (!CheckAdapter () || !System.Array.Exists (_instance.Apps, app => app.Type == options.SocialNetwork)) {
 			LoginResponse res = new LoginResponse ();
 			res.Code = 0;
 			res.Text = "Unknown Social Network";
