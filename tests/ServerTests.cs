@@ -69,7 +69,7 @@ public class GameSocketTests : OnlineWorld
     {
         SocketConnector connector = new GameObject("Social").AddComponent<SocketConnector>();
         connector.Init();
-        Game.DelayNextReplyMs = 30000;
+        Game.DelayNextReplyMs = 120000;
         string first = null, second = null;
         connector.Send(Auth("1001"), r => first = r);
         RunUntil(() => first != null, 25f);
