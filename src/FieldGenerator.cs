@@ -384,8 +384,8 @@ public class FieldGenerator : MonoBehaviour
     /// </summary>
     private ItemType GetEqualRandomizedItem()
     {
-        int value = _chances.Count(x => x > 0);
         int[] enabled = Enumerable.Range(0, _chances.Length).Where(x => _chances[x] > 0).ToArray();
+        int value = enabled.Length;
         return GetItemTypeFromIndex(value > 0 ? enabled[UnityEngine.Random.Range(0, value)] : 0);
     }
 

@@ -93,7 +93,6 @@ public class SocketConnector : MonoBehaviour {
 					_buffer = new byte[0];
 					StopCoroutine(RecieveAsync());
 					StartCoroutine(RecieveAsync());
-					_requestStarted = true;
 				} catch (Exception ex) {
 					CloseConnection();
 					Debug.LogException(ex);
