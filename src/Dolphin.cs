@@ -98,7 +98,7 @@ public class Dolphin : MonoBehaviour {
     }
 
     private Vector3 GetPostitionByItemCoords(ItemCoords coords){
-        float y = coords.J * 90;
+        float y = coords.J * Constants.CELL_SIZE;
         return new Vector3(860, y, 0);
     }
 }

@@ -134,9 +134,9 @@ public class FieldController : MonoBehaviour {
 	/// </summary>
 	public void InitNewField()
 	{
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				if (_mainField[i, j] != null && _mainField[i,j] as MovingItem)
 				{
@@ -374,9 +374,9 @@ public class FieldController : MonoBehaviour {
 		var movePossibleItem = new List<MovingItem>();
 		var movePossibleCoords = new List<ItemCoords>();
 		
-		for (var i = 0; i < 8; ++i)
+		for (var i = 0; i < Constants.FIELD_SIZE; ++i)
 		{
-			for (var j = 0; j < 8; ++j)
+			for (var j = 0; j < Constants.FIELD_SIZE; ++j)
 			{
 				if (CheckCanMove(i,j) && IsFish(_mainField[i,j].Type))
 				{
@@ -493,8 +493,8 @@ public class FieldController : MonoBehaviour {
 
 	LevelFieldData GenerateField()
 	{
-		_mainField = new BaseItem[8, 8];
-		_backField = new BaseItem[8, 8];
+		_mainField = new BaseItem[Constants.FIELD_SIZE, Constants.FIELD_SIZE];
+		_backField = new BaseItem[Constants.FIELD_SIZE, Constants.FIELD_SIZE];
 		
 		// generate 8*8 items on field
 
@@ -776,9 +776,9 @@ public class FieldController : MonoBehaviour {
 	{
 		_itemsMoveController.Prepare();
 
-		for (var i = 7; i >= 0; --i)
+		for (var i = Constants.FIELD_SIZE - 1; i >= 0; --i)
 		{
-			for (var j = 0; j < 8; ++j)
+			for (var j = 0; j < Constants.FIELD_SIZE; ++j)
 			{
 				if (_mainField[j, i] != null  && CheckCanMove(j,i) )
 				{
@@ -787,7 +787,7 @@ public class FieldController : MonoBehaviour {
 					// curJ ends at the lowest empty cell below the item. Only null cells count as
 					// empty, so any item below, including a Hole, stops the fall at the first null
 					// above it.
-					for (var itemJ = i + 1; itemJ < 8; ++itemJ)
+					for (var itemJ = i + 1; itemJ < Constants.FIELD_SIZE; ++itemJ)
 					{
 						if (_mainField[j, itemJ] == null)
 						{
@@ -819,12 +819,12 @@ public class FieldController : MonoBehaviour {
 
 		// vMax[column] holds the lowest empty row after the drop, and generate marks every cell
 		// still empty.
-		var vMax = new int[8];
-		var generate = new bool[8,8];
+		var vMax = new int[Constants.FIELD_SIZE];
+		var generate = new bool[Constants.FIELD_SIZE, Constants.FIELD_SIZE];
 
-		for (var j = 0; j < 8; ++j)
+		for (var j = 0; j < Constants.FIELD_SIZE; ++j)
 		{
-			for (var i = 0; i < 8; ++i)
+			for (var i = 0; i < Constants.FIELD_SIZE; ++i)
 			{
 				if (_mainField[j, i] == null)
 				{
@@ -834,9 +834,9 @@ public class FieldController : MonoBehaviour {
 			}
 		}
 
-		for (var i=0; i < 8; i++)
+		for (var i=0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (var j = 0; j < 8; j++)
+			for (var j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				if (generate[i, j])
 				{
@@ -849,7 +849,7 @@ public class FieldController : MonoBehaviour {
 					// New tiles start stacked above the board in their final order. For vMax = 2,
 					// row 0 starts at y = 270, row 1 at 180 and row 2 at 90, so each falls the
 					// same distance.
-					Vector3 localPos = new Vector3(oldPos.x, (vMax[i] + 1 - j) * 90, 0);
+					Vector3 localPos = new Vector3(oldPos.x, (vMax[i] + 1 - j) * Constants.CELL_SIZE, 0);
 
 					
 					commonItem.InitAtPosition(freeSlot, localPos, FieldParent, FieldGenerator.GetRandomizedItem(), this);
@@ -955,9 +955,9 @@ public class FieldController : MonoBehaviour {
 		var combosH = new List<List<BaseItem>>();
 		var combosV = new List<List<BaseItem>>();
 		
-		for (int j = 0; j < 8; j++)
+		for (int j = 0; j < Constants.FIELD_SIZE; j++)
 		{
-			for (int i = 0; i < 8; i++)
+			for (int i = 0; i < Constants.FIELD_SIZE; i++)
 			{
 				var comboItems = new List<BaseItem>();
 
@@ -965,7 +965,7 @@ public class FieldController : MonoBehaviour {
 				{
 					var poetntialCombo = new List<BaseItem>();
 					var poetntialComboV = new List<BaseItem>();
-					for (int topI = i; topI < 8; topI++)
+					for (int topI = i; topI < Constants.FIELD_SIZE; topI++)
 					{
 						if (_mainField[topI, j] != null && CheckCanMakeCombo(topI,j) && _mainField[i, j].Type == _mainField[topI, j].Type)
 						{
@@ -1007,7 +1007,7 @@ public class FieldController : MonoBehaviour {
 					comboItems = new List<BaseItem>();
 				
 					
-					for (int topJ = j; topJ < 8; topJ++)
+					for (int topJ = j; topJ < Constants.FIELD_SIZE; topJ++)
 					{
 						if (_mainField[i, topJ] != null && CheckCanMakeCombo(i,topJ) && _mainField[i, j].Type == _mainField[i, topJ].Type)
 						{
@@ -1302,9 +1302,9 @@ public class FieldController : MonoBehaviour {
 		sameType.Center = superItem;
 		
 		sameType.Items.Add(item);
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				if (_mainField[i, j] != item && _mainField[i, j] != superItem &&
 				    CheckCanMakeCombo(i, j) &&
@@ -1333,9 +1333,9 @@ public class FieldController : MonoBehaviour {
 		
 		sameType.Center = superItem;
 		var replaceType = GetAvaliableRandomItem(ItemType.Hole);
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				if (CheckCanMakeCombo(i, j) &&
 				    _mainField[i, j].Type == replaceType)
@@ -1352,9 +1352,9 @@ public class FieldController : MonoBehaviour {
 	{
 		var result = 0;
 		var replaceType = GetAvaliableRandomItem(ItemType.Hole);
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				if (IsFish(_mainField[i, j].Type) &&
 				    _mainField[i, j].Type == replaceType)
@@ -1409,9 +1409,9 @@ public class FieldController : MonoBehaviour {
 		sameType.Center = firstItem;
 		
 		sameType.Items.Add(secondItem);
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				if (_mainField[i, j] != firstItem && _mainField[i, j] != secondItem)
 				{
@@ -1497,9 +1497,9 @@ public class FieldController : MonoBehaviour {
 		
 		var comboInfo = new ComboInfoContainer();
 
-		for (int i=0; i < 8; i++)
+		for (int i=0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 
 				if (_mainField[i, j] != null)
@@ -1601,14 +1601,14 @@ public class FieldController : MonoBehaviour {
 	/// </summary>
 	void AddBottomItems(ComboInfoContainer containerToAdd)
 	{
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				if (_mainField[i, j] != null && IsBottomItem(_mainField[i, j].Type))
 				{
 					var add = false;
-					for (int k = j + 1; k < 8; k++)
+					for (int k = j + 1; k < Constants.FIELD_SIZE; k++)
 					{
 						if (_mainField[i, k] != null)
 						{
@@ -1635,11 +1635,11 @@ public class FieldController : MonoBehaviour {
 		var i = 0;
 		var j = 0;
 
-		for (i = 0; i < 8; i++)
+		for (i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (j = 0; j < 8; j++)
+			for (j = 0; j < Constants.FIELD_SIZE; j++)
 			{
-				if ((i < 7 )  && CheckMatching(i, j, _mainField[i + 1, j] as SelectableItem, i + 1, j))
+				if ((i < Constants.FIELD_SIZE - 1 )  && CheckMatching(i, j, _mainField[i + 1, j] as SelectableItem, i + 1, j))
 				{
 					return true;
 				}
@@ -1647,7 +1647,7 @@ public class FieldController : MonoBehaviour {
 				{
 					return true;
 				}
-				if ((j < 7) && CheckMatching(i, j, _mainField[i, j + 1] as SelectableItem, i, j + 1, true))
+				if ((j < Constants.FIELD_SIZE - 1) && CheckMatching(i, j, _mainField[i, j + 1] as SelectableItem, i, j + 1, true))
 				{
 					return true;
 				}
@@ -1655,7 +1655,7 @@ public class FieldController : MonoBehaviour {
 				{
 					return true;
 				}
-				if ( (i < 7) && CheckMatching(i, j, _mainField[i + 1, j] as SelectableItem, i + 1, j, true))
+				if ( (i < Constants.FIELD_SIZE - 1) && CheckMatching(i, j, _mainField[i + 1, j] as SelectableItem, i + 1, j, true))
 				{
 					return true;
 				}
@@ -1663,7 +1663,7 @@ public class FieldController : MonoBehaviour {
 				{
 					return true;
 				}
-				if ( ( j < 7 ) && CheckMatching(i, j, _mainField[i, j + 1] as SelectableItem, i, j + 1))
+				if ( ( j < Constants.FIELD_SIZE - 1 ) && CheckMatching(i, j, _mainField[i, j + 1] as SelectableItem, i, j + 1))
 				{
 					return true;
 				}
@@ -1699,7 +1699,7 @@ public class FieldController : MonoBehaviour {
 	public bool CheckSuperLong(int i, int j, int sI, int sJ)
 	{
 		_hintingItems = new List<BaseItem>();
-		if (sI >=0 && sJ >= 0 && sI < 8 && sJ < 8)
+		if (sI >=0 && sJ >= 0 && sI < Constants.FIELD_SIZE && sJ < Constants.FIELD_SIZE)
 		{
 			if (_mainField[i, j] as Fish)
 			{
@@ -1773,12 +1773,12 @@ public class FieldController : MonoBehaviour {
 				if (iI == 0)
 					continue;
 				
-				if (j + iI >= 0 && j + iI < 8 && _mainField[i, j + iI] == null)
+				if (j + iI >= 0 && j + iI < Constants.FIELD_SIZE && _mainField[i, j + iI] == null)
 				{
 					similarItems = new List<SelectableItem>();
 					
 				} else {
-					if (j + iI >= 0 && j + iI < 8)
+					if (j + iI >= 0 && j + iI < Constants.FIELD_SIZE)
 					{
 						if (!IsFish(_mainField[i, j + iI].Type))
 						{
@@ -1812,12 +1812,12 @@ public class FieldController : MonoBehaviour {
 				if (iI == 0)
 					continue;
 				
-				if (i + iI >= 0 && i + iI < 8 && _mainField[i + iI, j] == null)
+				if (i + iI >= 0 && i + iI < Constants.FIELD_SIZE && _mainField[i + iI, j] == null)
 				{
 					similarItems = new List<SelectableItem>();
 				}else{
 					
-					if (i + iI >= 0 && i + iI < 8)
+					if (i + iI >= 0 && i + iI < Constants.FIELD_SIZE)
 					{
 						if (!IsFish(_mainField[i + iI, j].Type))
 						{
@@ -1927,9 +1927,9 @@ public class FieldController : MonoBehaviour {
 
 		var allTurtles = new List<Turtle>();
 
-		for (int i = 7; i >= 0; --i)
+		for (int i = Constants.FIELD_SIZE - 1; i >= 0; --i)
 		{
-			for (int j = 0; j < 8; ++j)
+			for (int j = 0; j < Constants.FIELD_SIZE; ++j)
 			{
 				if (_mainField[j, i] != null && _mainField[j,i] as Turtle)
 				{
@@ -1937,7 +1937,7 @@ public class FieldController : MonoBehaviour {
 					allTurtles.Add(turtle);
 					if (!turtle.WasUpdate)
 					{
-						for (int hi = i; hi < 8; hi++)
+						for (int hi = i; hi < Constants.FIELD_SIZE; hi++)
 						{
 							if (i != hi && _mainField[j,hi] != null && Turtle.CanPress(_mainField[j, hi]))
 							{
@@ -1979,7 +1979,7 @@ public class FieldController : MonoBehaviour {
 	{
 		var turtleCols = new List<int>();
 
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
 			if (CanSpawnTurtleAtCol(i))
 			{
@@ -2032,12 +2032,12 @@ public class FieldController : MonoBehaviour {
 	{
 		_itemsMoveController.Prepare();
 
-		var vMax = new int[8];
-		var generate = new bool[8,8];
+		var vMax = new int[Constants.FIELD_SIZE];
+		var generate = new bool[Constants.FIELD_SIZE, Constants.FIELD_SIZE];
 		
-		for (var j = 0; j < 8; ++j)
+		for (var j = 0; j < Constants.FIELD_SIZE; ++j)
 		{
-			for (var i = 0; i < 8; ++i)
+			for (var i = 0; i < Constants.FIELD_SIZE; ++i)
 			{
 				if (_mainField[j, i] == null)
 				{
@@ -2047,9 +2047,9 @@ public class FieldController : MonoBehaviour {
 			}
 		}
 		
-		for (var firstI=0; firstI < 8; firstI++)
+		for (var firstI=0; firstI < Constants.FIELD_SIZE; firstI++)
 		{
-			for (var firstJ = 0; firstJ < 8; firstJ++)
+			for (var firstJ = 0; firstJ < Constants.FIELD_SIZE; firstJ++)
 			{
 				if (generate[firstI, firstJ])
 				{
@@ -2061,7 +2061,7 @@ public class FieldController : MonoBehaviour {
 
 					Vector3 oldPos = commonItem.GetLocalPosition(freeSlot);
 
-					Vector3 localPos = new Vector3(oldPos.x, (vMax[firstI] + 1 - firstJ) * 90, 0);
+					Vector3 localPos = new Vector3(oldPos.x, (vMax[firstI] + 1 - firstJ) * Constants.CELL_SIZE, 0);
 
 					
 
@@ -2080,9 +2080,9 @@ public class FieldController : MonoBehaviour {
 	int GetTileCount(ItemType itype)
 	{
 		var counter = 0;
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				if (_mainField[i, j] != null && _mainField[i, j].Type == itype)
 				{
@@ -2100,7 +2100,7 @@ public class FieldController : MonoBehaviour {
 	{
 		var isBottom = true;
 
-		for (var i = J + 1; i < 8; ++i)
+		for (var i = J + 1; i < Constants.FIELD_SIZE; ++i)
 		{
 			if (_mainField[I, i].Type != ItemType.Hole)
 			{
@@ -2118,14 +2118,14 @@ public class FieldController : MonoBehaviour {
 	bool CanSpawnTurtleAtCol(int col)
 	{
 		var isCanGenerate = true;
-		for (var i = 0; i < 8; ++i)
+		for (var i = 0; i < Constants.FIELD_SIZE; ++i)
 		{
 			if (_mainField[col, i] != null && _mainField[col, i].Type == ItemType.Turtle)
 			{
 				isCanGenerate = false;
 			}
 		}
-		for (var i = 0; i < 8; ++i)
+		for (var i = 0; i < Constants.FIELD_SIZE; ++i)
 		{
 			if (_mainField[col, i] != null && _mainField[col, i].Type != ItemType.Hole)
 			{
@@ -2141,7 +2141,7 @@ public class FieldController : MonoBehaviour {
 
 	BaseItem GetTopItemInCol(int col)
 	{
-		for (var i = 0; i < 8; ++i)
+		for (var i = 0; i < Constants.FIELD_SIZE; ++i)
 		{
 			if (_mainField[col, i] != null && _mainField[col, i].Type != ItemType.Hole)
 			{
@@ -2158,9 +2158,9 @@ public class FieldController : MonoBehaviour {
 	void CreateOil()
 	{
 		var fishes = new List<Fish>();
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				if (_mainField != null && _mainField[i, j] as Fish)
 				{
@@ -2190,9 +2190,9 @@ public class FieldController : MonoBehaviour {
 	{
 		var returnState = false;
 		var center = new ItemCoords(3,3);
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				if (_mainField != null && _mainField[i, j] as Fish)
 				{
@@ -2231,16 +2231,15 @@ public class FieldController : MonoBehaviour {
 
 		foreach (var fish in container)
 		{
-			var superFish = fish as Fish;
 			var isSuper = false;
 			var isInAq = false;
-			if (superFish != null)
+			if (fish != null)
 			{
-				if (superFish.GetSuperType() != FigureType.Simple)
+				if (fish.GetSuperType() != FigureType.Simple)
 				{
 					isSuper = true;
 				}
-				if (superFish.IsInAquarium())
+				if (fish.IsInAquarium())
 				{
 					isInAq = true;
 				}
@@ -2336,9 +2335,9 @@ public class FieldController : MonoBehaviour {
 	private List<BaseItem> Get27RandomTiles()
 	{
 		var allItems = new List<BaseItem>();
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				allItems.Add(_mainField[j,i]);
 			}

@@ -47,8 +47,8 @@ public class FieldGenerator : MonoBehaviour
         LevelFieldData fieldData = AppController.GetInstance().GetCandyBoomLevel();
         // Centres a board narrower than 8 columns by 90 units a cell. Example: 6 columns give (8 -
         // 6) * 90 / 2 = 90.
-        int fieldOffsetX = (8 - fieldData.Columns) * 90 / 2;
-        int fieldOffsetY = (8 - fieldData.Rows) * 90;
+        int fieldOffsetX = (Constants.FIELD_SIZE - fieldData.Columns) * Constants.CELL_SIZE / 2;
+        int fieldOffsetY = (Constants.FIELD_SIZE - fieldData.Rows) * Constants.CELL_SIZE;
         // The offset is added to the current position, so calling this twice on the same parents
         // shifts the board twice.
         FieldParent.transform.localPosition += new Vector3(fieldOffsetX, -fieldOffsetY / 2, 0);
@@ -80,9 +80,9 @@ public class FieldGenerator : MonoBehaviour
 
         BreakDefaultCombinations(fieldData);
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.FIELD_SIZE; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.FIELD_SIZE; j++)
             {
                 switch (fieldData.MainField[i, j])
                 {
@@ -131,8 +131,8 @@ public class FieldGenerator : MonoBehaviour
     private LevelFieldData GenerateNormalField(BaseItem[,] mainField, BaseItem[,] backField)
     {
         LevelFieldData loadedField = AppController.GetInstance().LoadCurrentLevel();
-        int fieldOffsetX = (8 - loadedField.Columns) * 90 / 2;
-        int fieldOffsetY = (8 - loadedField.Rows) * 90;
+        int fieldOffsetX = (Constants.FIELD_SIZE - loadedField.Columns) * Constants.CELL_SIZE / 2;
+        int fieldOffsetY = (Constants.FIELD_SIZE - loadedField.Rows) * Constants.CELL_SIZE;
         FieldParent.transform.localPosition += new Vector3(fieldOffsetX, -fieldOffsetY/2 , 0);
         FieldTaskParticlesParent.transform.localPosition += new Vector3(fieldOffsetX , -fieldOffsetY/2, 0);
 
@@ -158,9 +158,9 @@ public class FieldGenerator : MonoBehaviour
 
         BreakDefaultCombinations(loadedField);
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.FIELD_SIZE; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.FIELD_SIZE; j++)
             {
                 switch (loadedField.MainField[i, j])
                 {
@@ -292,9 +292,9 @@ public class FieldGenerator : MonoBehaviour
 
         loadedField.Task.Terms.Moves = 8;
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.FIELD_SIZE; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.FIELD_SIZE; j++)
             {
                 if (i == 5 && j == 5)
                 {
@@ -500,9 +500,9 @@ public class FieldGenerator : MonoBehaviour
     /// </summary>
     private void RandomizeField(LevelFieldData loadedField)
     {
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.FIELD_SIZE; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.FIELD_SIZE; j++)
             {
                 if (loadedField.MainField[i, j] == ItemType.RandomFish)
                 {
@@ -518,9 +518,9 @@ public class FieldGenerator : MonoBehaviour
     /// </summary>
     private void BreakDefaultCombinations(LevelFieldData loadedField)
     {
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.FIELD_SIZE; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.FIELD_SIZE; j++)
             {
                 if (loadedField.Conch[i, j] <= 0 && loadedField.Oil[i,j] == false)
                 {
@@ -602,11 +602,11 @@ public class FieldGenerator : MonoBehaviour
         List<ItemType> foundTypes = new List<ItemType>();
         if (i - 1 >= 0 && FieldController.IsFish(arr[i - 1, j]))
             foundTypes.Add(arr[i - 1, j]);
-        if (i + 1 <= 7 && FieldController.IsFish(arr[i + 1, j]))
+        if (i + 1 <= Constants.FIELD_SIZE - 1 && FieldController.IsFish(arr[i + 1, j]))
             foundTypes.Add(arr[i + 1, j]);
         if (j - 1 >= 0 && FieldController.IsFish(arr[i, j - 1]))
             foundTypes.Add(arr[i, j - 1]);
-        if (j + 1 <= 7 && FieldController.IsFish(arr[i, j + 1]))
+        if (j + 1 <= Constants.FIELD_SIZE - 1 && FieldController.IsFish(arr[i, j + 1]))
             foundTypes.Add(arr[i, j + 1]);
 
         ItemType result = GetRandomizedItem();

@@ -198,8 +198,8 @@ public class FieldParticlesController : MonoBehaviour
     /// </summary>
     private Vector3 GetPostitionByItemCoords(ItemCoords coords)
     {
-        float xPos = coords.I*90;
-        float yPos = -coords.J*90;
+        float xPos = coords.I*Constants.CELL_SIZE;
+        float yPos = -coords.J*Constants.CELL_SIZE;
         
         return new Vector3(xPos, yPos, 0f);
     }

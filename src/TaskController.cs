@@ -332,7 +332,7 @@ public class TaskController : MonoBehaviour
     public void ReportFishDestroyed(Fish item)
     {
         // Example: currentTry 2 and Mupliplier 1 give 5 * 3 * 2 = 30 points per piece.
-        int additionalPoints = 5 * (AppController.GetInstance().currentTry + 1) * (Mupliplier + 1);
+        int additionalPoints = Constants.FISH_POINTS * (AppController.GetInstance().currentTry + 1) * (Mupliplier + 1);
         // The score sound is throttled to once every 0.3 s so chains of clears do not overlap it.
         if (additionalPoints > 0 && _isCanPlayScoreSound)
         {
@@ -359,8 +359,7 @@ public class TaskController : MonoBehaviour
         if (_currentTask.HasTaskItem(TaskType.boot) && _taskValues.Tasks[TaskType.boot] > 0)
         {
             _taskValues.Tasks[TaskType.boot]--;
-            this._points += 5000;
-            this._points = _points;
+            this._points += Constants.BOOT_POINTS;
             // The flying icon updates the panel number only when it lands, through
             // DicreaseDispalyedNumber.
             ParticlesController.EmmitParticle(item.Coords, TaskType.boot, _taskPanelController.GetTargetPos(TaskType.boot), DicreaseDispalyedNumber);
@@ -376,7 +375,6 @@ public class TaskController : MonoBehaviour
         {
             _taskValues.Tasks[TaskType.bottle]--;
             this._points += 5000;
-            this._points = _points;
             ParticlesController.EmmitParticle(item.Coords, TaskType.bottle, _taskPanelController.GetTargetPos(TaskType.bottle), DicreaseDispalyedNumber);
         }
 
@@ -391,7 +389,6 @@ public class TaskController : MonoBehaviour
             Debug.Log("ReportWheelDestroyed");
             _taskValues.Tasks[TaskType.wheel]--;
             this._points += 5000;
-            this._points = _points;
             ParticlesController.EmmitParticle(item.Coords, TaskType.wheel, _taskPanelController.GetTargetPos(TaskType.wheel), DicreaseDispalyedNumber);
         }
 
@@ -405,7 +402,6 @@ public class TaskController : MonoBehaviour
         {
             _taskValues.Tasks[TaskType.anchor]--;
             this._points += 5000;
-            this._points = _points;
             ParticlesController.EmmitParticle(item.Coords, TaskType.anchor, _taskPanelController.GetTargetPos(TaskType.anchor), DicreaseDispalyedNumber);
         }
 
@@ -420,7 +416,6 @@ public class TaskController : MonoBehaviour
             _taskValues.Tasks[TaskType.jar]--;
             // Jars reduce the target but add no points and fly no icon, so the panel number for
             // jars is refreshed here at once.
-            this._points = this._points;
             DicreaseDispalyedNumber(TaskType.jar);
         }
 

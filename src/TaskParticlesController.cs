@@ -80,8 +80,8 @@ public class TaskParticlesController : MonoBehaviour
     {
         // Each cell is 90 units times the field scale, corrected for the layer offset; at scale 1
         // cell (2, 3) lands at (180, -270).
-        float x = coords.I * (90 * _scale) - _transform.localPosition.x * (1 - _scale);
-        float y = -coords.J * (90 * _scale) - _transform.localPosition.y * (1 - _scale);
+        float x = coords.I * (Constants.CELL_SIZE * _scale) - _transform.localPosition.x * (1 - _scale);
+        float y = -coords.J * (Constants.CELL_SIZE * _scale) - _transform.localPosition.y * (1 - _scale);
 
         return new Vector3(x, y, 0);
     }

@@ -306,7 +306,7 @@ public class TilesDestroyer {
     public int GetHorizontalAndRun(ItemCoords centerCoords, List<BaseItem> listToAdd, bool isCoralCalc = true) {
         var result = 0;
 
-        for (var i = centerCoords.I; i < 8; i++) {
+        for (var i = centerCoords.I; i < Constants.FIELD_SIZE; i++) {
             if (isCoralCalc && _mainField[i, centerCoords.J].Type == ItemType.Coral) break;
             if (IsCanTakeInLine(_mainField[i, centerCoords.J])) {
                 listToAdd.Add(_mainField[i, centerCoords.J]);
@@ -341,7 +341,7 @@ public class TilesDestroyer {
 
         int delta = 0;
 
-        while ((i = centerCoords.I + delta) < 8 &&
+        while ((i = centerCoords.I + delta) < Constants.FIELD_SIZE &&
             (j = centerCoords.J + delta) < Constants.FIELD_SIZE) {
             if (isCoralCalc && _mainField[i, j].Type == ItemType.Coral) break;
             if (IsCanTakeInLine(_mainField[i, j])) {
@@ -374,7 +374,7 @@ public class TilesDestroyer {
         j = centerCoords.J;
 
         int delta3 = 0;
-        while ((i = centerCoords.I + delta3) < 8 &&
+        while ((i = centerCoords.I + delta3) < Constants.FIELD_SIZE &&
             (j = centerCoords.J - delta3) >= 0) {
             if (isCoralCalc && _mainField[i, j].Type == ItemType.Coral) break;
             if (IsCanTakeInLine(_mainField[i, j])) {
@@ -432,7 +432,7 @@ public class TilesDestroyer {
         int i = center.I + iDelta;
         int j = center.J + jDelta;
         int result = 0;
-        if (i >= 0 && i < 8 && j >= 0 && j < Constants.FIELD_SIZE) {
+        if (i >= 0 && i < Constants.FIELD_SIZE && j >= 0 && j < Constants.FIELD_SIZE) {
             if (_mainField[i, j] != null
                 && (IsFish(_mainField[i, j].Type)
                     || IsTurtle(_mainField[i, j].Type))) {
@@ -446,7 +446,7 @@ public class TilesDestroyer {
     private void GetItemWithDeltaFish(ItemCoords center, int iDelta, int jDelta, List<Fish> listToAdd) {
         int i = center.I + iDelta;
         int j = center.J + jDelta;
-        if (i >= 0 && i < 8 && j >= 0 && j < Constants.FIELD_SIZE) {
+        if (i >= 0 && i < Constants.FIELD_SIZE && j >= 0 && j < Constants.FIELD_SIZE) {
             if (_mainField[i, j] != null && _mainField[i, j] is Fish) {
                 listToAdd.Add(_mainField[i, j] as Fish);
             }
