@@ -45,7 +45,7 @@ public class BuyBonusWindow : BaseWindow
 	{
 		// These thresholds (3200, 4300, 5300) are literals here, while the analytics price comes
 		// from GetBonusPackagePrice, so both must be kept in step.
-		if(UserDataHolder.CheckCoins(3200))
+		if(UserDataHolder.CheckCoins(Constants.PACKAGE_1))
 		{
 
 			UserDataHolder.BuyBonusPackage(BonusPackageType.Package1);
@@ -65,7 +65,7 @@ public class BuyBonusWindow : BaseWindow
 
 	private void OnPackage2ButtonPressed(tk2dUIItem obj)
 	{
-		if(UserDataHolder.CheckCoins(4300))
+		if(UserDataHolder.CheckCoins(Constants.PACKAGE_2))
 		{
 			UserDataHolder.BuyBonusPackage(BonusPackageType.Package2);
 			SendBonusPackageAnalytics(BonusPackageType.Package2);
@@ -82,7 +82,7 @@ public class BuyBonusWindow : BaseWindow
 
 	private void OnPackage3ButtonPressed(tk2dUIItem obj)
 	{
-		if(UserDataHolder.CheckCoins(5300))
+		if(UserDataHolder.CheckCoins(Constants.PACKAGE_3))
 		{
 			UserDataHolder.BuyBonusPackage(BonusPackageType.Package3);
 			SendBonusPackageAnalytics(BonusPackageType.Package3);

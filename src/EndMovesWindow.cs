@@ -104,7 +104,7 @@ public class EndMovesWindow : BaseWindow
 	{
 	       // Buying costs 200 coins; moves are bought and the window closes before the timer is
 	       // stopped.
-	       if(UserDataHolder.CheckCoins(200))
+	       if(UserDataHolder.CheckCoins(Constants.MOVES_PRICE))
 	       {
 		       UserDataHolder.BuyMoves();
 		       if (_reason == LooseReason.Time) SendTimePurchaseData();
@@ -200,11 +200,11 @@ public class EndMovesWindow : BaseWindow
 		viewReviveData.event_category = "purchase";
 		viewReviveData.event_label = "moves end";
 		viewReviveData.screen = "move store";  
-		viewReviveData.event_value = 15;
+		viewReviveData.event_value = Constants.MOVES_RESTORED;
 		viewReviveData.event_id = "3.3";
 		viewReviveData.event_count = analyticsSender.GetInnerTransactionId();  
 		analyticsSender.IncreaseInnerTransactionId();
-		viewReviveData.coin_operations = 200; 
+		viewReviveData.coin_operations = Constants.MOVES_PRICE; 
 
 		TaskController taskController = FindObjectOfType(typeof( TaskController)) as TaskController;
 		if(taskController != null)
@@ -251,10 +251,10 @@ public class EndMovesWindow : BaseWindow
 		viewLimitedData.event_category = "purchase";
 		viewLimitedData.screen = "move store";
 		viewLimitedData.event_id = "3.5";
-		viewLimitedData.event_value = 30;
+		viewLimitedData.event_value = Constants.TIME_RESTORED;
 		viewLimitedData.event_count = analyticsSender.GetInnerTransactionId();
 		analyticsSender.IncreaseInnerTransactionId();
-		viewLimitedData.coin_operations = 200;
+		viewLimitedData.coin_operations = Constants.MOVES_PRICE;
 	
 		TaskController taskController = FindObjectOfType(typeof( TaskController)) as TaskController;
 		
@@ -274,7 +274,7 @@ public class EndMovesWindow : BaseWindow
 		viewReviveData.event_name = "get extra moves";
 		viewReviveData.event_category = "friend gift";
 		viewReviveData.screen = "move store";
-		viewReviveData.event_value = 5;
+		viewReviveData.event_value = Constants.MOVES_REQUEST;
 		viewReviveData.event_id = "3.6"; 
 
 		TaskController taskController = FindObjectOfType(typeof( TaskController)) as TaskController;
@@ -297,7 +297,7 @@ public class EndMovesWindow : BaseWindow
 		viewButtonData.event_category = "friend gift";
 		viewButtonData.screen = "move store";
 		viewButtonData.event_id = "3.7";
-		viewButtonData.event_value = 15;		
+		viewButtonData.event_value = Constants.TIME_REQUEST;		
 		TaskController taskController = FindObjectOfType(typeof( TaskController)) as TaskController;
 		
 		

@@ -125,7 +125,7 @@ public class MiniTopPersonData : IComparable
             case 2:
                 Name = LangManager.GetText(LangElement.StubName1);
                 SpriteName = "avatarMermaid3";
-                Score = 6000;
+                Score = Constants.DUMMY2_SCORE;
                 break;
             default:
                 Score = 3000;

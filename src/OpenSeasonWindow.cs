@@ -56,8 +56,7 @@ public class OpenSeasonWindow : BaseWindow {
         rate.screen = "season unlock";
         rate.event_id = "7.7";
         rate.value4 = season;
-        // Carries the same 750 coin price that OnActionButtonPressed checks. Change both together.
-        rate.value2 = 750;
+        rate.value2 = Constants.SEASON_PRICE;
         appController.AnalyticsSender.IncreaseViralId();
         appController.AnalyticsSender.SendEvent(rate);
     }
@@ -88,7 +87,7 @@ public class OpenSeasonWindow : BaseWindow {
         {
             // When coins are short, the window stays open and the bank is shown on top of it. The
             // callback is not invoked on this path.
-            if (UserDataHolder.CheckCoins(750))
+            if (UserDataHolder.CheckCoins(Constants.SEASON_PRICE))
             {
                 UserDataHolder.OpenSeason(_season);
                 SendPurchaseData(_season);
@@ -118,8 +117,8 @@ public class OpenSeasonWindow : BaseWindow {
         rate.event_count = appController.AnalyticsSender.GetInnerTransactionId();
         appController.AnalyticsSender.IncreaseInnerTransactionId();
         rate.value4 = season;
-        rate.value2 = 750;
-        rate.coin_operations = 750;
+        rate.value2 = Constants.SEASON_PRICE;
+        rate.coin_operations = Constants.SEASON_PRICE;
         appController.AnalyticsSender.IncreaseViralId();
         appController.AnalyticsSender.SendEvent(rate);
     }

@@ -779,12 +779,12 @@ public class TaskController : MonoBehaviour
                 {
                     // Buying time sets it to 30 seconds rather than adding, while buying moves
                     // adds 15.
-                    _time = 30;
+                    _time = Constants.TIME_RESTORED;
                     RefreshTimeText();
                 }
                 else
                 {
-                    _steps += 15;
+                    _steps += Constants.MOVES_RESTORED;
                     RefreshStepsText();
                 }
                 // Clearing the flag lets the timer ask for a loss again once the bought time runs
@@ -794,12 +794,12 @@ public class TaskController : MonoBehaviour
             case EndMovesWindowResut.Friends:
                 if (_currentTask.Terms.Time > 0)
                 {
-                    _time += 15;
+                    _time += Constants.TIME_REQUEST;
                     RefreshTimeText();
                 }
                 else
                 {
-                    _steps += 5;
+                    _steps += Constants.MOVES_REQUEST;
                     RefreshStepsText();
                 }
                 _isBuyTimeWindowShowed = false;

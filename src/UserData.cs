@@ -85,7 +85,7 @@ public class UserData {
 		// The season count is fixed here. It also caps how many seasons ReadFormJson accepts.
 		Seasons = new PlayerData.Season[26];
 		LiveTime = DateTime.Now.ToString(TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
-		Coins = 1500;
+		Coins = Constants.DEFAULT_COINS;
 		DayGift = 0;
 		CrossPromoToken = false;
 		CrossPromoTime = string.Empty;

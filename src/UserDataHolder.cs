@@ -74,7 +74,7 @@ public class UserDataHolder
                             {
                                 _firstOffer = true;
                             }
-                            else if (_userData.TotalPurchased < 20)
+                            else if (_userData.TotalPurchased < Constants.ACTION_VIP_MONEY)
                             {
                                 _secondOffer = true;
                             }
@@ -127,7 +127,7 @@ public class UserDataHolder
         {
             _firstOffer = true;
         }
-        else if (_userData.TotalPurchased < 20)
+        else if (_userData.TotalPurchased < Constants.ACTION_VIP_MONEY)
         {
             _secondOffer = true;
         }
@@ -607,7 +607,7 @@ public class UserDataHolder
     /// </summary>
     public static int GetConchesForBonusLevel(int level)
     {
-        return (level + 1)*20;
+        return (level + 1)*Constants.CONCHES_TO_BOUNS;
     }
 
     public static int GetCoins()
@@ -701,29 +701,29 @@ public class UserDataHolder
         switch (type)
         {
             case BonusPackageType.Package1:
-                price = 3200;
-                count = 5;
+                price = Constants.PACKAGE_1;
+                count = Constants.PACKAGE_1_SIZE;
                 t1 = BonusTypes.Dolphin;
                 t2 = BonusTypes.Hoop;
                 break;
             
             case BonusPackageType.Package2:
-                price = 4300;
-                count = 6;
+                price = Constants.PACKAGE_2;
+                count = Constants.PACKAGE_2_SIZE;
                 t1 = BonusTypes.Tornado;
                 t2 = BonusTypes.Hoop;
                 break;
 
             case BonusPackageType.Package3:
-                price = 5300;
-                count = 7;
+                price = Constants.PACKAGE_3;
+                count = Constants.PACKAGE_3_SIZE;
                 t1 = BonusTypes.Tornado;
                 t2 = BonusTypes.Dolphin;
                 break;
 
             default:
-                price = 5300;
-                count = 7;
+                price = Constants.PACKAGE_3;
+                count = Constants.PACKAGE_3_SIZE;
                 t1 = BonusTypes.Tornado;
                 t2 = BonusTypes.Dolphin;
                 break;
@@ -799,19 +799,19 @@ public class UserDataHolder
         switch (type)
         {
             case BonusPackageType.Package1:
-                price = 3200;
+                price = Constants.PACKAGE_1;
                 break;
 
             case BonusPackageType.Package2:
-                price = 4300;
+                price = Constants.PACKAGE_2;
                 break;
 
             case BonusPackageType.Package3:
-                price = 5300;
+                price = Constants.PACKAGE_3;
                 break;
 
             default:
-                price = 5300;
+                price = Constants.PACKAGE_3;
                 break;
         }
         return price;
@@ -819,7 +819,7 @@ public class UserDataHolder
 
     public static void BuyMoves()
     {
-        _userData.Coins -= 200;
+        _userData.Coins -= Constants.MOVES_PRICE;
         WriteUserData();
         FireOnCoinsChangedEvent();
     }
@@ -830,9 +830,9 @@ public class UserDataHolder
     /// </summary>
     public static void RestoreLives()
     {
-        _userData.Lives = 5;
+        _userData.Lives = Constants.MAX_LIVES;
         CalcualteLives();
-        _userData.Coins -= 300;
+        _userData.Coins -= Constants.LIVES_PRICE;
         FireOnCoinsChangedEvent();
     }
 
@@ -845,9 +845,9 @@ public class UserDataHolder
     public static void RestoreLive()
     {
         _userData.Lives++;
-        if(_userData.Lives>5)
+        if(_userData.Lives>Constants.MAX_LIVES)
         {
-            _userData.Lives = 5;
+            _userData.Lives = Constants.MAX_LIVES;
         }
         CalcualteLives();
     }
@@ -1011,7 +1011,7 @@ public class UserDataHolder
             }
 
             // A win gives back one life, up to five.
-            if (_userData.Lives < 5)
+            if (_userData.Lives < Constants.MAX_LIVES)
             {
                 _userData.Lives++;
             }
@@ -1050,7 +1050,7 @@ public class UserDataHolder
         if (!string.IsNullOrEmpty(_userData.CrossPromoTime))
         {
             var date = DateTime.Parse(_userData.CrossPromoTime, System.Globalization.CultureInfo.InvariantCulture);
-            if ((DateTime.Now - date).TotalMinutes >= 1440)
+            if ((DateTime.Now - date).TotalMinutes >= Constants.CROSSPROMO_MIN_MINUTES)
             {
                 _userData.CrossPromoToken = false;
                 _userData.CrossPromoGoodiesToken = false;
@@ -1068,14 +1068,14 @@ public class UserDataHolder
 
     public static void CalcualteLives()
     {
-        if (_userData.Lives < 5)
+        if (_userData.Lives < Constants.MAX_LIVES)
         {
             DateTime date = DateTime.Parse(_userData.LiveTime, System.Globalization.CultureInfo.InvariantCulture);
             TimeSpan diff = DateTime.Now - date;
             // Number of whole 30-minute (1800 s) refill periods since LiveTime; for example, 4000
             // s gives 2. It is computed before the negative-clock correction below, so a clock set
             // back yields a negative count here.
-            var count = (int)(diff.TotalSeconds / 1800);
+            var count = (int)(diff.TotalSeconds / Constants.LIVE_RESTORE_TIME);
 
             
             // A LiveTime in the future (the device clock went backwards) is pulled back to now by
@@ -1091,21 +1091,21 @@ public class UserDataHolder
             }
             // Refill applies only once more than one full period has passed; exactly 1800 s falls
             // through without a refill.
-            if (diff.TotalSeconds > 1800)
+            if (diff.TotalSeconds > Constants.LIVE_RESTORE_TIME)
             {
                 var remains = count;
                 if (remains < 0)
                 {
                     remains = 0;
                 }
-                if (remains > 5)
+                if (remains > Constants.MAX_LIVES)
                 {
-                    remains = 5;
+                    remains = Constants.MAX_LIVES;
                 }
                 // LiveTime advances by the consumed periods, capped at five, rather than jumping
                 // to now, so the partial period keeps counting. For example, 4000 s elapsed moves
                 // LiveTime forward 3600 s and leaves 400 s toward the next life.
-                var finalTime = date.Add(new TimeSpan(0, 0, remains*1800));
+                var finalTime = date.Add(new TimeSpan(0, 0, remains*Constants.LIVE_RESTORE_TIME));
                 _userData.LiveTime = finalTime.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
                 if (count > 0)
@@ -1113,18 +1113,18 @@ public class UserDataHolder
                     // Both the real and the displayed life counts are capped at five.
                     var curLives = _userData.Lives + count;
                     var fakeLives = _fakeLives + count;
-                    if (curLives > 5)
+                    if (curLives > Constants.MAX_LIVES)
                     {
-                        _userData.Lives = 5;
+                        _userData.Lives = Constants.MAX_LIVES;
                     }
                     else
                     {
                         _userData.Lives = curLives;
                     }
 
-                    if (fakeLives > 5)
+                    if (fakeLives > Constants.MAX_LIVES)
                     {
-                        _fakeLives = 5;
+                        _fakeLives = Constants.MAX_LIVES;
                     }
                     else
                     {
@@ -1132,13 +1132,13 @@ public class UserDataHolder
                     }
                 }
             }
-            if (_userData.Lives < 5)
+            if (_userData.Lives < Constants.MAX_LIVES)
             {
                 if (count > 0)
                 {
                     // Seconds already spent in the current period. With diff from before LiveTime
                     // was advanced, 4000 s and count 2 give 4000 % 3600 = 400.
-                    _timer = (float)diff.TotalSeconds % (count * 1800);
+                    _timer = (float)diff.TotalSeconds % (count * Constants.LIVE_RESTORE_TIME);
                 }
                 else
                 {
@@ -1148,12 +1148,12 @@ public class UserDataHolder
             else
             {
                 // At full lives the timer is parked at one whole period.
-                _timer = 1800;
+                _timer = Constants.LIVE_RESTORE_TIME;
             }
         }
         else
         {
-            _timer = 1800;
+            _timer = Constants.LIVE_RESTORE_TIME;
         }
         WriteUserData();
     }
@@ -1168,13 +1168,13 @@ public class UserDataHolder
             // A visit more than one day later resets the gift and unused extra moves. Returning
             // within two days advances the 7-day gift streak, wrapping from day 6 to 0, and a
             // longer gap restarts it at day 0.
-            if (span.TotalMinutes > 1440)
+            if (span.TotalMinutes > Constants.GIFT_MIN_MINUTES)
             {
                 _userData.GiftToken = false;
                 _userData.ExtraMovesGift = 0;
-                if (span.TotalMinutes < 2880)
+                if (span.TotalMinutes < Constants.GIFT_MAX_MINUTES)
                 {
-                    if (_userData.DayGift + 1 < 7) // DAYS_COUNT = 7
+                    if (_userData.DayGift + 1 < Constants.GIFT_DAYS)
                     {
                         _userData.DayGift++;
                     }
@@ -1218,7 +1218,7 @@ public class UserDataHolder
             // The displayed count is taken before the decrement, so the interface still shows the
             // pre-battle value.
             _fakeLives = _userData.Lives;
-            if (_userData.Lives == 5)
+            if (_userData.Lives == Constants.MAX_LIVES)
             {
                 _userData.LiveTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -1264,7 +1264,7 @@ public class UserDataHolder
         var date = DateTime.Parse(_userData.LiveTime, System.Globalization.CultureInfo.InvariantCulture);
         var span = DateTime.Now - date;
 
-        var countSpan = (5 - _userData.Lives)*30*60 - (float) span.TotalSeconds;
+        var countSpan = (Constants.MAX_LIVES - _userData.Lives)*Constants.LIVE_RESTORE_TIME - (float) span.TotalSeconds;
 
         return countSpan;
     }
@@ -1278,7 +1278,7 @@ public class UserDataHolder
         var date = DateTime.Parse(_userData.LiveTime, System.Globalization.CultureInfo.InvariantCulture);
         var span = DateTime.Now - date;
 
-        var countSpan = 1800 - (float)span.TotalSeconds;
+        var countSpan = Constants.LIVE_RESTORE_TIME - (float)span.TotalSeconds;
         return countSpan;
     }
 
@@ -1307,7 +1307,7 @@ public class UserDataHolder
 
     public static void Cheat()
     {
-        _userData.Lives = 5;
+        _userData.Lives = Constants.MAX_LIVES;
         ResetProgress();
         var levelNumber = 810;
         for (var i = 0; i < _userData.Seasons.Length; ++i)
@@ -1363,11 +1363,11 @@ public class UserDataHolder
         switch (type)
         {
             case PurchaseType.CoinsPackage1:
-                return 500;
+                return Constants.COINS_1;
             case PurchaseType.CoinsPackage2:
-                return 2500;
+                return Constants.COINS_2;
             case PurchaseType.CoinsPackage3:
-                return 5000;
+                return Constants.COINS_3;
         }
 
         Debug.Log("[Crit. Error]: Type is not defined! " + type);
@@ -1562,7 +1562,7 @@ public class UserDataHolder
         // Season 1 opens for free; every other season costs 750 coins, with no balance check here.
         if (season != 1)
         {
-            _userData.Coins -= 750;
+            _userData.Coins -= Constants.SEASON_PRICE;
         }
         FireOnCoinsChangedEvent();
         WriteUserData();
@@ -1576,7 +1576,7 @@ public class UserDataHolder
 
     public static void OnQuestRewardCompleted()
     {
-        _userData.Coins += 700;
+        _userData.Coins += Constants.QUEST_COINS;
         FireOnCoinsChangedEvent();
         
         WriteUserData();
@@ -1584,7 +1584,7 @@ public class UserDataHolder
 
     public static void OnRequestSended()
     {
-        _userData.Coins += 10;
+        _userData.Coins += Constants.REQUEST_COINS;
         FireOnCoinsChangedEvent();
     
         WriteUserData();
