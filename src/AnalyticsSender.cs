@@ -165,7 +165,7 @@ public class AnalyticsSender : MonoBehaviour
 
         ev.location_star_total = UserDataHolder.GetStarsForSeason(appCont.currentSeason);
         if (OLevelData != null)
-            ev.max_level = OLevelData.OpenedSeason * 40 + OLevelData.OpenedLevel + 1;
+            ev.max_level = OLevelData.OpenedSeason * Constants.MAX_LEVEL_IN_SEASON + OLevelData.OpenedLevel + 1;
 
         // Game count, level and level label are filled in only while the "game" scene is loaded.
         // Otherwise those fields keep whatever the caller set.
@@ -174,7 +174,7 @@ public class AnalyticsSender : MonoBehaviour
             ev.game_count = GetGamesCount();
             // This uses the same numbering as max_level, so season 0 with level 0 is level 1, and
             // season 1 with level 3 is 44.
-            ev.level = appCont.currentLevel + appCont.currentSeason * 40 + 1;
+            ev.level = appCont.currentLevel + appCont.currentSeason * Constants.MAX_LEVEL_IN_SEASON + 1;
 
             switch (appCont.currentLevelVersion)
             {

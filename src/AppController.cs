@@ -326,7 +326,7 @@ public class AppController : MonoBehaviour
     public int GetCurrentLevelEnumeration()
     {
         // Assumes 40 levels per season: season 2, level 5 gives 85.
-        return currentSeason * 40 + currentLevel;
+        return currentSeason * Constants.MAX_LEVEL_IN_SEASON + currentLevel;
     }
 
     public int GetCurrentReadableLevelNubmer()

@@ -168,7 +168,7 @@ public class FieldController : MonoBehaviour {
 
 		yield return null;
 
-		if (ac.currentLevel +1 >= 40)
+		if (ac.currentLevel +1 >= Constants.MAX_LEVEL_IN_SEASON)
 		{
 			ac.currentSeason++;
 			ac.currentLevel = 0;

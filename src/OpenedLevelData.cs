@@ -6,7 +6,7 @@ public class OpenedLevelData{
     public OpenedLevelData() {
         // The array always holds 26 slots, so index reads need no null or length guard after
         // construction.
-        Conches = new int[26];
+        Conches = new int[Constants.MAX_SEASON_COUNT];
     }
     
     public override string ToString() {

@@ -40,7 +40,7 @@ public class PlayButtonController : MonoBehaviour
 	{
 		// Display number is 1-based and counts 40 levels per season: season 1, level index 2 shows
 		// "43".
-		string levelString = (LevelNumber + 1 + SeasonNumber * 40).ToString ();
+		string levelString = (LevelNumber + 1 + SeasonNumber * Constants.MAX_LEVEL_IN_SEASON).ToString ();
 		LevelNumberTextMesh.text = levelString;
 	}
 
@@ -94,13 +94,13 @@ public class PlayButtonController : MonoBehaviour
 	public int GetLevelNumeration ()
 	{
 		// Zero-based global index, one less than the shown number: season 1, level 2 gives 42.
-		return SeasonNumber * 40 + LevelNumber;
+		return SeasonNumber * Constants.MAX_LEVEL_IN_SEASON + LevelNumber;
 	}
 
 	public bool GetBonusLevelOpenedState (int conches)
 	{
 		// Each bonus level needs 20 more shells: index 0 opens at 20, index 2 at 60.
-		return (((LevelNumber + 1) * 20) <= conches);
+		return (((LevelNumber + 1) * Constants.CONCHES_TO_BOUNS) <= conches);
 	}
 
 	public bool GetActiveState ()

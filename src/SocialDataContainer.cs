@@ -23,7 +23,7 @@ public class SocialDataContainer
         InvitableFriends = new SocialProfile[0];
         // Fixed size of 26 seasons by 40 levels; ReadFromJson drops stored scores beyond these
         // bounds.
-        FriendsScore = new FriendsLevelScore[26, 40];
+        FriendsScore = new FriendsLevelScore[Constants.MAX_SEASON_COUNT, Constants.MAX_LEVEL_IN_SEASON];
     }
 
     public string ToJsonString()

@@ -311,7 +311,7 @@ public class SocialWorker : MonoBehaviour
 					FriendProgress item = new FriendProgress
 					{
 						profile = _appFriends[j],
-						Level = 40 * remoteProgress[i].season + remoteProgress[i].level + 1
+						Level = Constants.MAX_LEVEL_IN_SEASON * remoteProgress[i].season + remoteProgress[i].level + 1
 					};
 					_friendsProgress.Add(item);
 				}

@@ -13,8 +13,8 @@ public class TutorialLevelData {
     /// season 1, level 0.
     /// </summary>
     public TutorialLevelData(int readableLevelNumber, FieldTutorialType type, LevelType typeLevel = LevelType.Normal) {
-        _season = (readableLevelNumber - 1) / 40;
-        _level = (readableLevelNumber - 1) % 40;
+        _season = (readableLevelNumber - 1) / Constants.MAX_LEVEL_IN_SEASON;
+        _level = (readableLevelNumber - 1) % Constants.MAX_LEVEL_IN_SEASON;
         _sublevel = typeLevel;
         _type = type;
     }

@@ -83,7 +83,7 @@ public class UserData {
 		SpecialActionTime = DateTime.Now.ToString(TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
 		ExtraMovesGift = 0;
 		// The season count is fixed here. It also caps how many seasons ReadFormJson accepts.
-		Seasons = new PlayerData.Season[26];
+		Seasons = new PlayerData.Season[Constants.MAX_SEASON_COUNT];
 		LiveTime = DateTime.Now.ToString(TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
 		Coins = Constants.DEFAULT_COINS;
 		DayGift = 0;

@@ -429,7 +429,7 @@ public class UserDataHolder
     /// </summary>
     public static int GetSeasonNumberFromLevel(int levelNumber)
     {
-        return levelNumber/40;
+        return levelNumber/Constants.MAX_LEVEL_IN_SEASON;
     }
 
     /// <summary>
@@ -1293,7 +1293,7 @@ public class UserDataHolder
 
     public static void ResetProgress()
     {
-        _userData.Seasons = new PlayerData.Season[26];
+        _userData.Seasons = new PlayerData.Season[Constants.MAX_SEASON_COUNT];
         for (int i = 0; i < _userData.Seasons.Length; i++)
         {
             _userData.Seasons[i] = new PlayerData.Season();
@@ -1316,7 +1316,7 @@ public class UserDataHolder
             _userData.Seasons[i].IsOpened = true;
             for (var j = 0; j < _userData.Seasons[i].Levels.Length; ++j)
             {
-                if (i*40 + j > levelNumber)
+                if (i*Constants.MAX_LEVEL_IN_SEASON + j > levelNumber)
                 {
                     isEnd = true;
                     break;

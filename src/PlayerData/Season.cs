@@ -17,7 +17,7 @@ namespace PlayerData
 		public Season()
 		{
 			// Every slot is filled, so readers and ToJsonObject never meet a null level.
-			Levels = new Level[40];
+			Levels = new Level[Constants.MAX_LEVEL_IN_SEASON];
 			BonusLevels = new Level[6];
 			for (int i=0; i<Levels.Length; i++)
 			{

@@ -80,7 +80,7 @@ namespace ServerDataModel
 
         public Season()
         {
-            this.levels = new Level[40];
+            this.levels = new Level[Constants.MAX_LEVEL_IN_SEASON];
             this.bonus_levels = new Level[6];
         }
 
@@ -254,8 +254,8 @@ namespace ServerDataModel
         public Player()
         {
             this.boosters = new Boosters();
-            this.seasons = new Season[26];
-            this.unlocked_levels = new bool[26];
+            this.seasons = new Season[Constants.MAX_SEASON_COUNT];
+            this.unlocked_levels = new bool[Constants.MAX_SEASON_COUNT];
         }
 
         public void ReadFromJsonObject(JsonObject.JSON jsonObject)

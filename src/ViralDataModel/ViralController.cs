@@ -171,7 +171,7 @@ public class ViralController
 	public static void ClearFriendHelper ()
 	{
 		// As in the constructor, slot 0 keeps the mermaid helper.
-		_data.FriendHelperData = new string[26];	
+		_data.FriendHelperData = new string[Constants.MAX_SEASON_COUNT];	
 		_data.FriendHelperData [0] = MERMAID_HELPER;
 		PlayerPrefsSaver.WriteViralData (_data);
 	}
@@ -215,7 +215,7 @@ namespace ViralDataModel
 		{
 			FriendsRequests = new List<FriendRequestData> ();
 			// 26 slots, one per season index; slot 0 defaults to the mermaid helper.
-			FriendHelperData = new string[26];	
+			FriendHelperData = new string[Constants.MAX_SEASON_COUNT];	
 			FriendHelperData [0] = ViralController.MERMAID_HELPER;
 		}
 		
@@ -252,7 +252,7 @@ namespace ViralDataModel
 			// empty slots; an array of 26 or more replaces the whole one.
 			if (dataJson.fields.ContainsKey (FRIEND_HELPER)) {
 				string[] helpers = dataJson.ToArray<string> (FRIEND_HELPER);
-				if (helpers.Length < 26) {
+				if (helpers.Length < Constants.MAX_SEASON_COUNT) {
 					Array.Copy (helpers, FriendHelperData, helpers.Length);
 				} else {
 					FriendHelperData = helpers;
