@@ -33,15 +33,15 @@
             }
             if (File.Exists(path))
             {
-                byte[] iii;
+                byte[] cachedBytes;
                 using (FileStream file = new FileStream(path, FileMode.Open))
                 {
-                    iii = new byte[file.Length];
-                    file.Read(iii, 0, (int) file.Length);
+                    cachedBytes = new byte[file.Length];
+                    file.Read(cachedBytes, 0, (int) file.Length);
                 }
-                Texture2D tmptex = new Texture2D(100, 100, TextureFormat.RGBA32, false);
-                tmptex.LoadImage(iii);
-                FireOnAvatarLoadedEvent(tmptex, id);
+                Texture2D cachedTexture = new Texture2D(100, 100, TextureFormat.RGBA32, false);
+                cachedTexture.LoadImage(cachedBytes);
+                FireOnAvatarLoadedEvent(cachedTexture, id);
                 yield break;
             }
 
@@ -73,10 +73,10 @@
                 // again.
                 if (write)
                 {
-                    byte[] bbb = texture.EncodeToPNG();
+                    byte[] pngBytes = texture.EncodeToPNG();
                     using (FileStream file = new FileStream(path, FileMode.Create))
                     {
-                        file.Write(bbb, 0, bbb.Length);
+                        file.Write(pngBytes, 0, pngBytes.Length);
                     }
                 }
                 FireOnAvatarLoadedEvent(texture, id);

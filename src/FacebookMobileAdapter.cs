@@ -132,11 +132,10 @@ public class FacebookMobileAdapter: BaseSocialAdapter {
             string checkError = CheckFbResult(fbResult);
             BaseResponse response = new BaseResponse();
             if(string.IsNullOrEmpty(checkError)) {
-                    // 10 and -11 are the values of CODE_SUCCESS and CODE_HTTP_ERROR.
-                    response.Code = 10;
+                    response.Code = BaseResponse.CODE_SUCCESS;
                     response.Text = fbResult.Text;
             } else {
-                    response.Code = -11;
+                    response.Code = BaseResponse.CODE_HTTP_ERROR;
                     response.Text = checkError;
             }
             postwallCallback(response);
@@ -213,7 +212,7 @@ public class FacebookMobileAdapter: BaseSocialAdapter {
         string checkError = CheckFbResult(fbResult);
         BaseResponse response = new BaseResponse();
         // Starts at 0 (UNKNOWN_ERROR), so a reply with no request id is not counted as success.
-        response.Code = 0;
+        response.Code = BaseResponse.UNKNOWN_ERROR;
         if(!string.IsNullOrEmpty(checkError)) {
             response.Code = BaseResponse.CODE_HTTP_ERROR;
             response.Text = checkError;
@@ -293,7 +292,7 @@ public class FacebookMobileAdapter: BaseSocialAdapter {
     private IEnumerator WaitAfterLogout(Action<BaseResponse> callback) {
         yield return new WaitForSeconds(1f);
         BaseResponse result = new BaseResponse();
-        result.Code = 10;
+        result.Code = BaseResponse.CODE_SUCCESS;
         callback(result);
     }
 
@@ -340,7 +339,7 @@ public class FacebookMobileAdapter: BaseSocialAdapter {
             Debug.Log(response.www.text);
         }
         BaseResponse result = new BaseResponse();
-        result.Code = 0;
+        result.Code = BaseResponse.UNKNOWN_ERROR;
         switch(response.Type) {
             case (HttpResponseType.Success):
                 // Success needs "id" anywhere in the body; this is a substring test, not a JSON

@@ -22,7 +22,7 @@ public class Integration : MonoBehaviour {
 	/// </summary>
 	public static void Init() {
 		defaultNoLoginedResponse = new BaseResponse ();
-		defaultNoLoginedResponse.Code = 0;
+		defaultNoLoginedResponse.Code = BaseResponse.UNKNOWN_ERROR;
 		defaultNoLoginedResponse.Text = "cannot do this because user are not logged in";
 	}
 		
@@ -73,7 +73,7 @@ public class Integration : MonoBehaviour {
 		AddAdapter (options.SocialNetwork);
 		if (!CheckAdapter () || !System.Array.Exists (_instance.Apps, app => app.Type == options.SocialNetwork)) {
 			LoginResponse res = new LoginResponse ();
-			res.Code = 0;
+			res.Code = BaseResponse.UNKNOWN_ERROR;
 			res.Text = "Unknown Social Network";
 			callback (res);
 			return;

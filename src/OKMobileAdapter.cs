@@ -52,7 +52,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 				// web-view login starts instead and that flow alone calls callback.
 				switch (result.Code) {
 				
-				case 10:
+				case BaseResponse.CODE_SUCCESS:
 					_accessToken = loginData.access_token;
 					// After a refresh the new token comes back on OKRefreshTokenResponse, and it
 					// replaces the stored one.
@@ -65,18 +65,18 @@ public class OKMobileAdapter : BaseSocialAdapter
 				
 					response.Text = "RestoreSession";
 					IsLogined = true;
-					response.Code = 10;
+					response.Code = BaseResponse.CODE_SUCCESS;
 					response.AccessToken = _accessToken;
 					response.UserId = _userID;
 					response.Type = SocialNetworkType.OK;
 					break;
 				
-				case -12:
+				case BaseResponse.CODE_TIMEOUT:
 					response.Code = result.Code;
 					response.Text = result.Text;
 					break;
 				
-				case -11:
+				case BaseResponse.CODE_HTTP_ERROR:
 					DefaultLogin (callback);
 					return;
 				
@@ -98,7 +98,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 		_refreshToken = string.Empty;
 		ClearLoginData ();
 		BaseResponse response = new BaseResponse ();
-		response.Code = 10;
+		response.Code = BaseResponse.CODE_SUCCESS;
 		// The local state and stored login are cleared before the cookies, so a new login cannot
 		// pick up the old session. callback fires only after the cookies are reset.
 		ResetCookes (() => callback (response));
@@ -222,7 +222,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 			MediapostWebViewResponse webResponse = new MediapostWebViewResponse ();
 			webResponse.ReadFromJsonString (responseJson);
 			if (webResponse.type == "success") {
-				response.Code = 10;
+				response.Code = BaseResponse.CODE_SUCCESS;
 			}
 			callback (response);
 		}
@@ -234,17 +234,17 @@ public class OKMobileAdapter : BaseSocialAdapter
 		switch (httpResponse.Type) {
 			
 		case IntegrationData.HttpUtils.HttpResponseType.Success:
-			response.Code = 10;
+			response.Code = BaseResponse.CODE_SUCCESS;
 			response.Text = httpResponse.www.text;
 			break;
 		
 		case IntegrationData.HttpUtils.HttpResponseType.Timeout:
-			response.Code = -12;
+			response.Code = BaseResponse.CODE_TIMEOUT;
 			response.Text = "Timeout";
 			break;
 		
 		case IntegrationData.HttpUtils.HttpResponseType.Error:
-			response.Code = -11;
+			response.Code = BaseResponse.CODE_HTTP_ERROR;
 			response.Text = httpResponse.www.error;
 			break;
 		}
@@ -315,7 +315,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 			
 			} else {
 			
-				response.Code = 10;
+				response.Code = BaseResponse.CODE_SUCCESS;
 				response.Text = "no friends";
 				List<SocialProfile> profiles = new List<SocialProfile> ();                           
 				response.FriendsList = profiles;
@@ -325,12 +325,12 @@ public class OKMobileAdapter : BaseSocialAdapter
 			return;
 		
 		case HttpResponseType.Error:
-			response.Code = -11;
+			response.Code = BaseResponse.CODE_HTTP_ERROR;
 			response.Text = httpResponse.www.error;
 			break;
 
 		case HttpResponseType.Timeout:
-			response.Code = -12;
+			response.Code = BaseResponse.CODE_TIMEOUT;
 			response.Text = "Timeout";
 			break;
 		
@@ -350,12 +350,12 @@ public class OKMobileAdapter : BaseSocialAdapter
 			// An error from this API still arrives as a successful HTTP response, so the body
 			// itself is checked for error_code before it is parsed as profiles.
 			if (checkError.fields.ContainsKey ("error_code")) {
-				response.Code = -11;
+				response.Code = BaseResponse.CODE_HTTP_ERROR;
 				response.Text = httpResponse.www.text;
 				callback (response);
 				return;
 			} else {
-				response.Code = 10;
+				response.Code = BaseResponse.CODE_SUCCESS;
 			
 				// users.getInfo returns a bare array of profiles, so it is wrapped under
 				// "profiles" to match what OKUserInfoRoot reads.
@@ -376,12 +376,12 @@ public class OKMobileAdapter : BaseSocialAdapter
 			break;
 		
 		case IntegrationData.HttpUtils.HttpResponseType.Timeout:
-			response.Code = -12;
+			response.Code = BaseResponse.CODE_TIMEOUT;
 			response.Text = "Timeout";
 			break;
 		
 		case IntegrationData.HttpUtils.HttpResponseType.Error:
-			response.Code = -11;
+			response.Code = BaseResponse.CODE_HTTP_ERROR;
 			response.Text = httpResponse.www.error;
 			break;
 		
@@ -409,7 +409,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 				// Code stays at its default, and so is not 10, when the returned uid differs from
 				// the saved one. Login then treats that as neither success nor a fresh-login case.
 				if (profile.uid == id) {
-					response.Code = 10;
+					response.Code = BaseResponse.CODE_SUCCESS;
 					response.Text = httpResponse.www.text;
 					_userProfile = (SocialProfile)profile;
 				}
@@ -418,12 +418,12 @@ public class OKMobileAdapter : BaseSocialAdapter
 			return;
 
 		case HttpResponseType.Error:
-			response.Code = -11;
+			response.Code = BaseResponse.CODE_HTTP_ERROR;
 			response.Text = httpResponse.www.error;
 			break;
 		
 		case HttpResponseType.Timeout:
-			response.Code = -12;
+			response.Code = BaseResponse.CODE_TIMEOUT;
 			response.Text = "Timeout";
 			break;
 		
@@ -453,7 +453,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 				
 			case HttpResponseType.Success:
 				response = new OKRefreshTokenResponse ();
-				response.Code = 10;
+				response.Code = BaseResponse.CODE_SUCCESS;
 				response.Text = httpResponse.www.text;
 			
 				OKTokenResponce responce = new OKTokenResponce ();
@@ -469,7 +469,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 
 				(response as OKRefreshTokenResponse).AccessToken = responce.access_token;
 				GetUserProfile (new GetProfileOptions (), delegate(ProfileResponse profileResponse) {
-					if (profileResponse.Code == 10) {
+					if (profileResponse.Code == BaseResponse.CODE_SUCCESS) {
 						callback (response);
 					} else {
 						response.Code = profileResponse.Code;
@@ -480,13 +480,13 @@ public class OKMobileAdapter : BaseSocialAdapter
 				break;
 			
 			case HttpResponseType.Error:
-				response.Code = -11;
+				response.Code = BaseResponse.CODE_HTTP_ERROR;
 				response.Text = httpResponse.www.error;
 				callback (response);
 				break;
 			
 			case HttpResponseType.Timeout:
-				response.Code = -12;
+				response.Code = BaseResponse.CODE_TIMEOUT;
 				response.Text = "Timeout";
 				callback (response);
 				break;
@@ -504,7 +504,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 		switch (httpResponse.Type) {
 		
 		case HttpResponseType.Success:
-			response.Code = 10;
+			response.Code = BaseResponse.CODE_SUCCESS;
 			response.Text = httpResponse.www.text;
 			OKSocialProfle profile = new OKSocialProfle ();
 			profile.ReadFromJson (new JSON (httpResponse.www.text));
@@ -513,12 +513,12 @@ public class OKMobileAdapter : BaseSocialAdapter
 			break;
 		
 		case HttpResponseType.Timeout:
-			response.Code = -12;
+			response.Code = BaseResponse.CODE_TIMEOUT;
 			response.Text = "Timeout";
 			break;
 		
 		case HttpResponseType.Error:
-			response.Code = -11;
+			response.Code = BaseResponse.CODE_HTTP_ERROR;
 			response.Text = httpResponse.www.error;
 			break;
 		
@@ -550,7 +550,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 		// An empty web-view result is reported as -13.
 		if (string.IsNullOrEmpty (webViewResult)) {
 			LoginResponse response = new LoginResponse ();
-			response.Code = -13;
+			response.Code = LoginResponse.CODE_CANCEL;
 			callback (response);
 		} else {		
 			// The code is searched for in both the query and the fragment. Only a pair of exactly
@@ -615,13 +615,13 @@ public class OKMobileAdapter : BaseSocialAdapter
 		
 		case HttpResponseType.Timeout:
 			
-			response.Code = -12;
+			response.Code = BaseResponse.CODE_TIMEOUT;
 			response.Text = "Timeout";
 			break;
 		
 		case HttpResponseType.Error:
 			
-			response.Code = -11;
+			response.Code = BaseResponse.CODE_HTTP_ERROR;
 			response.Text = httpResponse.www.error;
 			break;
 		}
@@ -634,7 +634,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 		LoginResponse response = new LoginResponse ();
 		response.Code = profileResponse.Code;
 		response.Text = profileResponse.Text;
-		if (profileResponse.Code == 10) {
+		if (profileResponse.Code == BaseResponse.CODE_SUCCESS) {
 			OKLoginData data = new OKLoginData ();
 			data.access_token = _accessToken;
 			data.refresh_token = _refreshToken;

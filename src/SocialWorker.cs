@@ -87,10 +87,10 @@ public class SocialWorker : MonoBehaviour
 							// Code 10 is treated as success throughout this class, and -13 as the
 							// user cancelling the login. Both are mapped onto the class's own
 							// CODE_USER_CANCEL.
-							case 10:
+							case BaseResponse.CODE_SUCCESS:
 								Integration.GetUserProfile(options, callback);
 								break;
-							case -13:
+							case LoginResponse.CODE_CANCEL:
 								profileResponse2.Text = "Cancel";
 								profileResponse2.Code = CODE_USER_CANCEL;
 								callback(profileResponse2);
@@ -142,10 +142,10 @@ public class SocialWorker : MonoBehaviour
 							FriendsListResponse friendsListResponse2 = new FriendsListResponse();
 							switch (loginResponce.Code)
 							{
-							case 10:
+							case BaseResponse.CODE_SUCCESS:
 								Integration.GetFriends(options, callback);
 								break;
-							case -13:
+							case LoginResponse.CODE_CANCEL:
 								friendsListResponse2.Text = "Cancel";
 								friendsListResponse2.Code = CODE_USER_CANCEL;
 								callback(friendsListResponse2);
@@ -335,8 +335,8 @@ public class SocialWorker : MonoBehaviour
 		{
 			return _invitableFriends;
 		}
-		int num = _invitableFriends.Count - 50;
-		int index = UnityEngine.Random.Range(0, num);
+		int maxStart = _invitableFriends.Count - 50;
+		int index = UnityEngine.Random.Range(0, maxStart);
 		return _invitableFriends.GetRange(index, 50);
 	}
 
@@ -351,8 +351,8 @@ public class SocialWorker : MonoBehaviour
 		{
 			return _appFriends;
 		}
-		int num = _appFriends.Count - 50;
-		int index = UnityEngine.Random.Range(0, num);
+		int maxStart = _appFriends.Count - 50;
+		int index = UnityEngine.Random.Range(0, maxStart);
 		return _appFriends.GetRange(index, 50);
 	}
 
@@ -420,7 +420,7 @@ public class SocialWorker : MonoBehaviour
 	{
 		if (OnPostFinished != null)
 		{
-			if (response.Code == 10)
+			if (response.Code == BaseResponse.CODE_SUCCESS)
 			{
 				OnPostFinished(true, data);
 			}
@@ -577,7 +577,7 @@ public class SocialWorker : MonoBehaviour
 		_isSyncronizationStarted = false;
 		if (OnSyncFinished != null)
 		{
-			OnSyncFinished(response.Code == 10);
+			OnSyncFinished(response.Code == BaseResponse.CODE_SUCCESS);
 		}
 	}
 
@@ -612,7 +612,7 @@ public class SocialWorker : MonoBehaviour
 		{
 			switch (loginResponse.Code)
 			{
-			case 10:
+			case BaseResponse.CODE_SUCCESS:
 			{
 				GetFriendsOptions options = new GetFriendsOptions();
 				options.InApp = true;
@@ -638,7 +638,7 @@ public class SocialWorker : MonoBehaviour
 	{
 		if (IsInternet())
 		{
-			if (friendsListResponse.Code == 10)
+			if (friendsListResponse.Code == BaseResponse.CODE_SUCCESS)
 			{
 				if (!sync)
 				{
@@ -652,20 +652,20 @@ public class SocialWorker : MonoBehaviour
 				}
 				else
 				{
-					foreach (SocialProfile friends in friendsListResponse.FriendsList)
+					foreach (SocialProfile friend in friendsListResponse.FriendsList)
 					{
-						bool flag = false;
+						bool isKnown = false;
 						foreach (SocialProfile appFriend in _appFriends)
 						{
-							if (friends.Uid == appFriend.Uid)
+							if (friend.Uid == appFriend.Uid)
 							{
-								flag = true;
+								isKnown = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!isKnown)
 						{
-							_appFriends.Add(friends);
+							_appFriends.Add(friend);
 						}
 					}
 				}
@@ -693,7 +693,7 @@ public class SocialWorker : MonoBehaviour
 	{
 		if (IsInternet())
 		{
-			if (invFriends.Code == 10)
+			if (invFriends.Code == BaseResponse.CODE_SUCCESS)
 			{
 				if (!sync)
 				{
@@ -704,11 +704,11 @@ public class SocialWorker : MonoBehaviour
 				// survive.
 				foreach (SocialProfile appFriend in _appFriends)
 				{
-					for (int num = 0; num < invFriends.FriendsList.Count; num++)
+					for (int i = 0; i < invFriends.FriendsList.Count; i++)
 					{
-						if (appFriend.Uid == invFriends.FriendsList[num].Uid)
+						if (appFriend.Uid == invFriends.FriendsList[i].Uid)
 						{
-							invFriends.FriendsList.Remove(invFriends.FriendsList[num]);
+							invFriends.FriendsList.Remove(invFriends.FriendsList[i]);
 						}
 					}
 				}
@@ -718,20 +718,20 @@ public class SocialWorker : MonoBehaviour
 				}
 				else
 				{
-					foreach (SocialProfile friends in invFriends.FriendsList)
+					foreach (SocialProfile friend in invFriends.FriendsList)
 					{
-						bool flag = false;
+						bool isKnown = false;
 						foreach (SocialProfile invitableFriend in _invitableFriends)
 						{
-							if (invitableFriend.Uid == friends.Uid)
+							if (invitableFriend.Uid == friend.Uid)
 							{
-								flag = true;
+								isKnown = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!isKnown)
 						{
-							_invitableFriends.Add(friends);
+							_invitableFriends.Add(friend);
 						}
 					}
 				}
@@ -789,7 +789,7 @@ public class SocialWorker : MonoBehaviour
 		else
 		{
 			// -11 marks a failed refresh of server data after a successful social login.
-			loginResponse.Code = -11;
+			loginResponse.Code = BaseResponse.CODE_HTTP_ERROR;
 			OnQueryFailed(callback, loginResponse, sync);
 		}
 	}
@@ -1006,10 +1006,10 @@ public class SocialWorker : MonoBehaviour
 		BaseResponse baseResponse = new BaseResponse();
 		switch (loginResponse.Code)
 		{
-		case 10:
+		case BaseResponse.CODE_SUCCESS:
 			Integration.WallPost(post, callback);
 			return;
-		case -13:
+		case LoginResponse.CODE_CANCEL:
 			baseResponse.Text = "Cancel";
 			baseResponse.Code = CODE_USER_CANCEL;
 			break;
@@ -1055,10 +1055,10 @@ public class SocialWorker : MonoBehaviour
 							BaseResponse baseResponse2 = new BaseResponse();
 							switch (loginResponce.Code)
 							{
-							case 10:
+							case BaseResponse.CODE_SUCCESS:
 								Integration.InviteFriends(invite, callback);
 								return;
-							case -13:
+							case LoginResponse.CODE_CANCEL:
 								baseResponse2.Text = "Cancel";
 								baseResponse2.Code = CODE_USER_CANCEL;
 								break;
@@ -1119,10 +1119,10 @@ public class SocialWorker : MonoBehaviour
 							BaseResponse baseResponse2 = new BaseResponse();
 							switch (loginResponce.Code)
 							{
-							case 10:
+							case BaseResponse.CODE_SUCCESS:
 								Integration.AppRequest(data, callback);
 								return;
-							case -13:
+							case LoginResponse.CODE_CANCEL:
 								baseResponse2.Text = "Cancel";
 								baseResponse2.Code = CODE_USER_CANCEL;
 								break;
@@ -1156,7 +1156,7 @@ public class SocialWorker : MonoBehaviour
 		{
 			if (OnFriendsRequestFinished != null)
 			{
-				OnFriendsRequestFinished(responce.Code == 10, data);
+				OnFriendsRequestFinished(responce.Code == BaseResponse.CODE_SUCCESS, data);
 			}
 		});
 	}

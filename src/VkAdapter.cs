@@ -49,8 +49,8 @@ public class VKMobileAdapter : BaseSocialAdapter
 				// Code left unset.
 				switch (checkTokenResult.Code)
 				{
-					case 10:
-						result.Code = 10;
+					case BaseResponse.CODE_SUCCESS:
+						result.Code = BaseResponse.CODE_SUCCESS;
 						IsLogined = true;
 						_accessToken = data.access_token;
 						_userID = data.user_id;
@@ -59,11 +59,11 @@ public class VKMobileAdapter : BaseSocialAdapter
 						result.Type = SocialNetworkType.VK;
 						result.Text = "Restored session";
 						break;
-					case -12:
-						result.Code = -12;
+					case BaseResponse.CODE_TIMEOUT:
+						result.Code = BaseResponse.CODE_TIMEOUT;
 						result.Text = "Timeout";
 						break;
-					case -11:
+					case BaseResponse.CODE_HTTP_ERROR:
 						// Return rather than break, so that the callback is not invoked twice.
 						DefaultLogin(callback);
 						return;
@@ -80,7 +80,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 		_userID = String.Empty;
 		ClearLoginData();
 		BaseResponse response = new BaseResponse();
-		response.Code = 10;
+		response.Code = BaseResponse.CODE_SUCCESS;
 		// The SDK logout runs after a 0.3 second coroutine delay. The caller hears back only when
 		// the SDK raises LoggedOut.
 		StartCoroutine(LogoutWithSdkDelay(callback, response));
@@ -117,7 +117,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 				{
 					switch (uploadResult.Code)
 					{
-						case 10:
+						case BaseResponse.CODE_SUCCESS:
 							PerformWallPost(message, pictureLink, uploadResult.Text, callback);
 							break;
 						default:
@@ -228,7 +228,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 		switch (httpResponse.Type)
 		{
 			case HttpResponseType.Success:
-				response.Code = 10;
+				response.Code = BaseResponse.CODE_SUCCESS;
 				var person = new VKPesonResponce();
 				var personJson = new JSON(httpResponse.www.text);
 				Debug.Log(httpResponse.www.text);
@@ -239,11 +239,11 @@ public class VKMobileAdapter : BaseSocialAdapter
 				response.Text = httpResponse.www.text;
 				break;
 			case HttpResponseType.Error:
-				response.Code = -11;
+				response.Code = BaseResponse.CODE_HTTP_ERROR;
 				response.Text = httpResponse.www.error;
 				break;
 			case HttpResponseType.Timeout:
-				response.Code = -12;
+				response.Code = BaseResponse.CODE_TIMEOUT;
 				break;
 		}
 		callback.Invoke(response);
@@ -259,7 +259,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 		LoginResponse result = new LoginResponse();
 		if (String.IsNullOrEmpty(webViewString))
 		{
-			result.Code = -13;
+			result.Code = LoginResponse.CODE_CANCEL;
 			result.Text = "Cancel";
 			callback.Invoke(result);
 			return;
@@ -291,7 +291,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 		LoginResponse result = new LoginResponse();
 		switch (profileResponse.Code)
 		{
-			case 10:
+			case BaseResponse.CODE_SUCCESS:
 				var authData = new BaseAuthData();
 				authData.access_token = _accessToken;
 				// The user id comes from the profile rather than from the login string, and only
@@ -299,18 +299,18 @@ public class VKMobileAdapter : BaseSocialAdapter
 				authData.user_id = profileResponse.Profile.Uid;
 				_userID = profileResponse.Profile.Uid;
 				SaveLoginData(authData);
-				result.Code = 10;
+				result.Code = BaseResponse.CODE_SUCCESS;
 				result.AccessToken = _accessToken;
 				result.UserId = _userID;
 				result.Type = SocialNetworkType.VK;
 				result.Text = profileResponse.Text;
 				_userProfile = profileResponse.Profile;
 				break;
-			case -11:
-				result.Code = -11;
+			case BaseResponse.CODE_HTTP_ERROR:
+				result.Code = BaseResponse.CODE_HTTP_ERROR;
 				break;
-			case -12:
-				result.Code = -12;
+			case BaseResponse.CODE_TIMEOUT:
+				result.Code = BaseResponse.CODE_TIMEOUT;
 				result.Text = "Timeout";
 				break;
 		}
@@ -322,7 +322,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 		BaseResponse response = new BaseResponse();
 		// Starts at 0 so that a successful reply for a different user is neither 10 nor -11. Login
 		// then passes it on without retrying.
-		response.Code = 0;
+		response.Code = BaseResponse.UNKNOWN_ERROR;
 		switch (httpResponse.Type)
 		{
 			case HttpResponseType.Success:
@@ -335,7 +335,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 				// login.
 				if (json.ToJSON("error").ToInt("error_code") > 0)
 				{
-					response.Code = -11;
+					response.Code = BaseResponse.CODE_HTTP_ERROR;
 					response.Text = httpResponse.www.text;
 				}
 				else
@@ -343,18 +343,18 @@ public class VKMobileAdapter : BaseSocialAdapter
 					person.ReadFromJson(json);
 					if (person.response[0].uid.ToString() == id)
 					{
-						response.Code = 10;
+						response.Code = BaseResponse.CODE_SUCCESS;
 						response.Text = httpResponse.www.text;
 						_userProfile = (SocialProfile)person.response[0];
 					}
 				}
 				break;
 			case HttpResponseType.Timeout:
-				response.Code = -12;
+				response.Code = BaseResponse.CODE_TIMEOUT;
 				response.Text = "Timeout";
 				break;
 			case HttpResponseType.Error:
-				response.Code = -11;
+				response.Code = BaseResponse.CODE_HTTP_ERROR;
 				response.Text = httpResponse.www.text;
 				break;
 		}
@@ -426,7 +426,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 				else
 				{
 					// An empty id list is a success that carries an empty list, not an error.
-					response.Code = 10;
+					response.Code = BaseResponse.CODE_SUCCESS;
 					response.Text = "no friends";
 					var vk = new VKPesonResponce();
 					vk.ReadFromJson(jsonObject);
@@ -436,12 +436,12 @@ public class VKMobileAdapter : BaseSocialAdapter
 				}
 				break;
 			case HttpResponseType.Timeout:
-				response.Code = -12;
+				response.Code = BaseResponse.CODE_TIMEOUT;
 				response.Text = "Timeout";
 				callback.Invoke(response);
 				break;
 			case HttpResponseType.Error:
-				response.Code = -11;
+				response.Code = BaseResponse.CODE_HTTP_ERROR;
 				response.Text = httpResponse.www.text;
 				callback.Invoke(response);
 				break;
@@ -454,7 +454,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 		switch (httpResponse.Type)
 		{
 			case HttpResponseType.Success:
-				response.Code = 10;
+				response.Code = BaseResponse.CODE_SUCCESS;
 				response.Text = httpResponse.www.text;
 				var vk = new VKPesonResponce();
 				var jsonObject = new JSON(httpResponse.www.text);
@@ -467,11 +467,11 @@ public class VKMobileAdapter : BaseSocialAdapter
 				response.FriendsList = list;
 				break;
 			case HttpResponseType.Error:
-				response.Code = -11;
+				response.Code = BaseResponse.CODE_HTTP_ERROR;
 				response.Text = httpResponse.www.text;
 				break;
 			case HttpResponseType.Timeout:
-				response.Code = -12;
+				response.Code = BaseResponse.CODE_TIMEOUT;
 				response.Text = "Timeout";
 				break;
 		}
@@ -548,11 +548,11 @@ public class VKMobileAdapter : BaseSocialAdapter
 				});
 				break;
 			case HttpResponseType.Timeout:
-				result.Code = -12;
+				result.Code = BaseResponse.CODE_TIMEOUT;
 				callback.Invoke(result);
 				break;
 			case HttpResponseType.Error:
-				result.Code = -11;
+				result.Code = BaseResponse.CODE_HTTP_ERROR;
 				result.Text = httpResponse.www.error;
 				callback.Invoke(result);
 				break;
@@ -585,11 +585,11 @@ public class VKMobileAdapter : BaseSocialAdapter
 				});
 				return;
 			case HttpResponseType.Timeout:
-				response.Code = -12;
+				response.Code = BaseResponse.CODE_TIMEOUT;
 				response.Text = "Timeout";
 				break;
 			case HttpResponseType.Error:
-				response.Code = -11;
+				response.Code = BaseResponse.CODE_HTTP_ERROR;
 				response.Text = httpResponse.www.error;
 				break;
 		}
@@ -602,17 +602,17 @@ public class VKMobileAdapter : BaseSocialAdapter
 		switch (httpResponse.Type)
 		{
 			case HttpResponseType.Success:
-				response.Code = 10;
+				response.Code = BaseResponse.CODE_SUCCESS;
 				var photoResult = new VKPhotoRoot();
 				photoResult.ReadFromJson(new JSON(httpResponse.www.text));
 				response.Text = photoResult.response[0].id;
 				break;
 			case HttpResponseType.Timeout:
-				response.Code = -12;
+				response.Code = BaseResponse.CODE_TIMEOUT;
 				response.Text = "Timeout";
 				break;
 			case HttpResponseType.Error:
-				response.Code = -11;
+				response.Code = BaseResponse.CODE_HTTP_ERROR;
 				response.Text = httpResponse.www.error;
 				break;
 		}
