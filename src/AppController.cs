@@ -235,15 +235,15 @@ public class AppController : MonoBehaviour
             infoPush += pushLives;
         }
 
-        DateTime time2 = DateTime.Now.AddSeconds(infoPush);
-        if ((time2.Hour >= 9) && (time2.Hour < 21))
+        DateTime reminderTime = DateTime.Now.AddSeconds(infoPush);
+        if ((reminderTime.Hour >= 9) && (reminderTime.Hour < 21))
         {
             string title = "CandyBoom";
-            // Range with ints excludes the upper bound, so num is 0..3 and every case is
+            // Range with ints excludes the upper bound, so messageIndex is 0..3 and every case is
             // reachable.
-            int num = UnityEngine.Random.Range(0, 4);
+            int messageIndex = UnityEngine.Random.Range(0, 4);
             string message = "Break the record! Do your best now! Play the game!";
-            switch (num)
+            switch (messageIndex)
             {
                 case 0:
                     message = "Break the record! Do your best now! Play the game!";

@@ -43,9 +43,9 @@ public class SoundManager
 	{
 		// The upper bound is exclusive, so 0..3 maps to the four line sounds, and the default
 		// branch is never reached.
-		int num = Random.Range(0, 4);
+		int lineIndex = Random.Range(0, 4);
 		SoundType soundType;
-		switch (num)
+		switch (lineIndex)
 		{
 		case 0:
 			soundType = SoundType.Line1;

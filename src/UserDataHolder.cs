@@ -696,40 +696,40 @@ public class UserDataHolder
     {
         int price = 0;
         int count = 0;
-        BonusTypes t1 = BonusTypes.Dolphin;
-        BonusTypes t2 = BonusTypes.Hoop;
+        BonusTypes firstBonus = BonusTypes.Dolphin;
+        BonusTypes secondBonus = BonusTypes.Hoop;
         switch (type)
         {
             case BonusPackageType.Package1:
                 price = Constants.PACKAGE_1;
                 count = Constants.PACKAGE_1_SIZE;
-                t1 = BonusTypes.Dolphin;
-                t2 = BonusTypes.Hoop;
+                firstBonus = BonusTypes.Dolphin;
+                secondBonus = BonusTypes.Hoop;
                 break;
             
             case BonusPackageType.Package2:
                 price = Constants.PACKAGE_2;
                 count = Constants.PACKAGE_2_SIZE;
-                t1 = BonusTypes.Tornado;
-                t2 = BonusTypes.Hoop;
+                firstBonus = BonusTypes.Tornado;
+                secondBonus = BonusTypes.Hoop;
                 break;
 
             case BonusPackageType.Package3:
                 price = Constants.PACKAGE_3;
                 count = Constants.PACKAGE_3_SIZE;
-                t1 = BonusTypes.Tornado;
-                t2 = BonusTypes.Dolphin;
+                firstBonus = BonusTypes.Tornado;
+                secondBonus = BonusTypes.Dolphin;
                 break;
 
             default:
                 price = Constants.PACKAGE_3;
                 count = Constants.PACKAGE_3_SIZE;
-                t1 = BonusTypes.Tornado;
-                t2 = BonusTypes.Dolphin;
+                firstBonus = BonusTypes.Tornado;
+                secondBonus = BonusTypes.Dolphin;
                 break;
         }
 
-        switch (t1)
+        switch (firstBonus)
         {
             case BonusTypes.Dolphin:
                 _userData.Dolphins += count;
@@ -743,7 +743,7 @@ public class UserDataHolder
                 _userData.Tornados += count;
                 break;
         }
-        switch (t2)
+        switch (secondBonus)
         {
             case BonusTypes.Dolphin:
                 _userData.Dolphins += count;
@@ -1462,10 +1462,10 @@ public class UserDataHolder
 
     public static CrossPromoType GetCrossPromoData()
     {
-        var tmp = GetOpenedLevel();
+        var openedLevel = GetOpenedLevel();
 
         // No cross promotion is shown before level 5 of the first season.
-        if (tmp.OpenedSeason <= 0 && tmp.OpenedLevel < 5)
+        if (openedLevel.OpenedSeason <= 0 && openedLevel.OpenedLevel < Constants.CROSSPROMO_MIN_LEVEL)
         {
             return CrossPromoType.None;
         }

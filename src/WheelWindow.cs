@@ -128,31 +128,31 @@ public class WheelWindow : BaseWindow {
 	/// The wheel has eight 45-degree sectors. Heart1 covers both above 335 and up to 20, one sector
 	/// wrapping past zero.
 	/// </summary>
-	void Reward(float f) {
+	void Reward(float angle) {
 		WheelRewards type = WheelRewards.Nothing;
 
-		if (f <= 20) {
+		if (angle <= 20) {
 			type = WheelRewards.Heart1;
 		}
-		else if (f <= 65) {
+		else if (angle <= 65) {
 			type = WheelRewards.Bomb;
 		}
-		else if (f <= 110) {
+		else if (angle <= 110) {
 			type = WheelRewards.Nothing;
 		}
-		else if (f <= 155) {
+		else if (angle <= 155) {
 			type = WheelRewards.Shovel1;
 		}
-		else if (f <= 200) {
+		else if (angle <= 200) {
 			type = WheelRewards.Heart2;
 		}
-		else if (f <= 245) {
+		else if (angle <= 245) {
 			type = WheelRewards.Nothing;
 		}
-		else if (f <= 290) {
+		else if (angle <= 290) {
 			type = WheelRewards.Mixer;
 		}
-		else if (f <= 335) {
+		else if (angle <= 335) {
 			type = WheelRewards.Shovel2;
 		}
 		else {
