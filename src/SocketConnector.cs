@@ -64,9 +64,9 @@ public class SocketConnector : MonoBehaviour {
 					string[] split = www.text.Split(new char[]{':'});
 					if (split.Length > 1) {
 						_ipAddress = split[0];
-						int p_port = 0;
-						if (int.TryParse(split[1], out p_port)) {
-						_port = p_port;
+						int port = 0;
+						if (int.TryParse(split[1], out port)) {
+						_port = port;
 						}
 					}
 					callback();
@@ -277,8 +277,7 @@ public class SocketConnector : MonoBehaviour {
 			try {
 				_socket.Receive(b, b.Length, SocketFlags.None);
 				SwapBytes(b);
-				uint p_len = BitConverter.ToUInt32(b, 0);
-				return p_len;
+				return BitConverter.ToUInt32(b, 0);
 			} catch (Exception ex) {
 				CloseConnection();
 				Debug.LogException(ex);

@@ -372,7 +372,7 @@ public class TestScript : MonoBehaviour {
 				long remaining = messageLength;
 				while(remaining > 0)
 				{
-					int read = _socket.Receive(chunk, (int)Math.Min(remaining, (long)chunk.Length), SocketFlags.None);
+					int read = _socket.Receive(chunk, (int)Math.Min(remaining, chunk.Length), SocketFlags.None);
 					// A zero read means the peer closed; the partial message collected so far is
 					// still returned.
 					if(read <= 0)
@@ -489,8 +489,8 @@ public class TestScript : MonoBehaviour {
 	{  
 		Texture2D result = new Texture2D(targetWidth,targetHeight ,TextureFormat.ARGB32 ,true); 
 		Color[] rpixels = result.GetPixels(0);  
-		float incX = (1.0f / (float)targetWidth);  
-		float incY = (1.0f / (float)targetHeight);  
+		float incX = (1.0f / targetWidth);  
+		float incY = (1.0f / targetHeight);  
 		for(int px = 0; px < rpixels.Length; px++)  
 		{  
 			// Pixel index maps to column px % width and row px / width; e.g. px 130 at width 64 is
