@@ -92,8 +92,6 @@ public class CrossPromoWindow : BaseWindow
 
 		if (this.PlayButtonGraphics != null)
 		{
-			LangType currentLang = LangManager.CurrentLanguage;
-
 			this.PlayButtonGraphics.SetSprite("Play_button"); 
 		}
 	}
