@@ -66,7 +66,7 @@ public class BuyBonusIngameWindow : BaseWindow
 	{
 		// The 100-coin check gates the purchase here, while BuyBonus is handed only the type and a
 		// count of one.
-		if(UserDataHolder.CheckCoins(100))
+		if(UserDataHolder.CheckCoins(Constants.BONUS_PRICE))
 		{
 		       UserDataHolder.BuyBonus(this._type, 1);
 

@@ -655,11 +655,11 @@ public class UserDataHolder
         switch (type)
         {
             case BonusTypes.Hoop:
-                return 100;
+                return Constants.BONUS_PRICE_HOOP;
             case BonusTypes.Dolphin:
-                return 100;
+                return Constants.BONUS_PRICE_DOLPHIN;
             case BonusTypes.Tornado:
-                return 100;
+                return Constants.BONUS_PRICE_TORNADO;
         }
         return 0;
     }
@@ -1346,7 +1346,7 @@ public class UserDataHolder
 
     public static void OnSucessLoginedFirstTime()
     {
-        _userData.Coins += 0;
+        _userData.Coins += Constants.AUTH_REWARD;
         WriteUserData();
         FireOnCoinsChangedEvent();
     }
