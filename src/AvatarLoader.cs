@@ -110,8 +110,8 @@
         public static bool IsGif(string url)
         {
             // URLs shorter than 4 characters are not GIFs; the check is case sensitive.
-            string temp = url.Length < 4 ? url : url.Substring(url.Length - 4, 4);
-            if (temp == ".gif")
+            string extension = url.Length < 4 ? url : url.Substring(url.Length - 4, 4);
+            if (extension == ".gif")
                 return true;
             return false;
         }

@@ -236,9 +236,9 @@ public class SocialWorker : MonoBehaviour
 		// FriendsLevelScore whose Season and Level are unset.
 		switch (message)
 		{
-		case "no connection":
+		case SocketConnector.NO_CONNECTION_RESULT:
 			break;
-		case "timeout":
+		case SocketConnector.TIMEOUT_RESULT:
 			break;
 		default:
 			FriendProgressRoot friendProgressRoot = new FriendProgressRoot();
@@ -893,12 +893,12 @@ public class SocialWorker : MonoBehaviour
 
 	private void OnSocketAuthMessageSended(string message, Action<bool> callback)
 	{
-		bool obj = false;
+		bool isSynced = false;
 		switch (message)
 		{
-		case "no connection":
+		case SocketConnector.NO_CONNECTION_RESULT:
 			break;
-		case "timeout":
+		case SocketConnector.TIMEOUT_RESULT:
 			break;
 		default:
 			if (!string.IsNullOrEmpty(message))
@@ -914,22 +914,22 @@ public class SocialWorker : MonoBehaviour
 					{
 						UserDataHolder.RefreshUserProgress(_syncHelper, socialPlayerData);
 					}
-					obj = true;
+					isSynced = true;
 				}
 			}
 			break;
 		}
-		callback(obj);
+		callback(isSynced);
 	}
 
 	private void OnSocketSyncMessageSended(string message, Action<bool> callback)
 	{
-		bool obj = false;
+		bool isSynced = false;
 		switch (message)
 		{
-		case "no connection":
+		case SocketConnector.NO_CONNECTION_RESULT:
 			break;
-		case "timeout":
+		case SocketConnector.TIMEOUT_RESULT:
 			break;
 		default:
 			if (!string.IsNullOrEmpty(message))
@@ -943,7 +943,7 @@ public class SocialWorker : MonoBehaviour
 					{
 						UserDataHolder.RefreshUserProgress(_syncHelper, socialPlayerData);
 					}
-					obj = true;
+					isSynced = true;
 				}
 				else
 				{
@@ -954,7 +954,7 @@ public class SocialWorker : MonoBehaviour
 			}
 			break;
 		}
-		callback(obj);
+		callback(isSynced);
 	}
 
 	public void PostWall(PostWallData post, Action<BaseResponse> callback)

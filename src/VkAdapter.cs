@@ -410,12 +410,12 @@ public class VKMobileAdapter : BaseSocialAdapter
 						userIds = userIds + vkidsResponce.response[i] + ",";
 					}
 					// Removes the trailing comma that the loop leaves behind.
-					string u = userIds.Trim(new char[] { ',' });
+					string uids = userIds.Trim(new char[] { ',' });
 					Dictionary<string, string> parameters = new Dictionary<string, string>();
 					parameters.Add("fields", PROFILE_FORMAT);
 					parameters.Add("v", "5.29");
 					parameters.Add("access_token", _accessToken);
-					parameters.Add("user_ids", u);
+					parameters.Add("user_ids", uids);
 					var request = new HttpRequest();
 					request.Url = PrepareRequest(USERS_GET, parameters);
 					StartWebRequest(request, httpResponseProfiles =>

@@ -120,11 +120,11 @@ public class WebViewObject : MonoBehaviour
 
     }
 	
-	public void SetVisibility(bool v)
+	public void SetVisibility(bool visible)
 	{
-		visibility = v;
+		visibility = visible;
         if (webView == null) return;
-		webView.Call("SetVisibility", v);
+		webView.Call("SetVisibility", visible);
 	}
 	
 	public void LoadURL(string url)
