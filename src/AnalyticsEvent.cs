@@ -126,9 +126,9 @@ public class AnalyticsEvent : IAnalycicsObject
 	/// </summary>
 	public string ToJsonString()
 	{
-		JSON jSON = new JSON();
-		jSON.fields = ToDictionary();
-		return jSON.serialized;
+		JSON json = new JSON();
+		json.fields = ToDictionary();
+		return json.serialized;
 	}
 
 	/// <summary>
@@ -139,8 +139,8 @@ public class AnalyticsEvent : IAnalycicsObject
 	public Dictionary<string, string> ToStringDictionary()
 	{
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		Dictionary<string, object> dictionary2 = ToDictionary();
-		foreach (KeyValuePair<string, object> item in dictionary2)
+		Dictionary<string, object> fields = ToDictionary();
+		foreach (KeyValuePair<string, object> item in fields)
 		{
 			dictionary.Add(item.Key, item.Value.ToString());
 		}
@@ -155,48 +155,48 @@ public class AnalyticsEvent : IAnalycicsObject
 	public Dictionary<string, object> ToDictionary()
 	{
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary.Add("event", event_name);
-		dictionary.Add("event_category", event_category);
-		dictionary.Add("event_label", event_label);
-		dictionary.Add("event_value", event_value);
-		dictionary.Add("event_count", event_count);
-		dictionary.Add("coin_operations", coin_operations);
-		dictionary.Add("item_operations", item_operations);
-		dictionary.Add("value2", value2);
-		dictionary.Add("value3", value3);
-		dictionary.Add("value4", value4);
-		dictionary.Add("value5", value5);
-		dictionary.Add("value6", value6);
-		dictionary.Add("screen", screen);
-		dictionary.Add("balance_coin", balance_coin);
-		dictionary.Add("balance_item", balance_item);
-		dictionary.Add("balance_attempts", balance_attempts);
-		dictionary.Add("location_star_total", location_star_total);
-		dictionary.Add("level", level);
-		dictionary.Add("level_label", level_label);
-		dictionary.Add("max_level", max_level);
-		dictionary.Add("game_count", game_count);
-		dictionary.Add("location_category", location_category);
-		dictionary.Add("app_version", app_version);
-		dictionary.Add("environment", environment);
-		dictionary.Add("idfv_gadid", idfv_gadid);
-		dictionary.Add("android_id", android_id);
-		dictionary.Add("device_language", device_language);
-		dictionary.Add("device_manufacturer", device_manufacturer);
-		dictionary.Add("device_model", device_model);
-		dictionary.Add("install_time", install_time);
-		dictionary.Add("uid", uid);
-		dictionary.Add("user_age_app", user_age_app);
-		dictionary.Add("user_gender_app", user_gender_app);
-		dictionary.Add("user_country_app", user_country_app);
-		dictionary.Add("user_city_app", user_city_app);
-		dictionary.Add("user_friends_total", user_friends_total);
-		dictionary.Add("user_friends_app", user_friends_app);
-		dictionary.Add("user_friends_invitable", user_friends_invitable);
-		dictionary.Add("screen_resolution", screen_resolution);
-		dictionary.Add("os_version", os_version);
-		dictionary.Add("event_id", event_id);
-		dictionary.Add("device_root", device_root);
+		dictionary.Add(EVENT_NAME_KEY, event_name);
+		dictionary.Add(EVENT_CATEGORY_KEY, event_category);
+		dictionary.Add(EVENT_LABEL_KEY, event_label);
+		dictionary.Add(EVENT_VALUE_KEY, event_value);
+		dictionary.Add(EVENT_COUNT_KEY, event_count);
+		dictionary.Add(COIN_OPERATIONS_KEY, coin_operations);
+		dictionary.Add(ITEM_OPERATIONS_KEY, item_operations);
+		dictionary.Add(VALUE2_KEY, value2);
+		dictionary.Add(VALUE3_KEY, value3);
+		dictionary.Add(VALUE4_KEY, value4);
+		dictionary.Add(VALUE5_KEY, value5);
+		dictionary.Add(VALUE6_KEY, value6);
+		dictionary.Add(SCREEN_KEY, screen);
+		dictionary.Add(BALANCE_COIN_KEY, balance_coin);
+		dictionary.Add(BALANCE_ITEM_KEY, balance_item);
+		dictionary.Add(BALANCE_ATTEMPTS_KEY, balance_attempts);
+		dictionary.Add(LOCATION_STAR_TOTAL_KEY, location_star_total);
+		dictionary.Add(LEVEL_KEY, level);
+		dictionary.Add(LEVEL_LABEL_KEY, level_label);
+		dictionary.Add(MAX_LEVEL_KEY, max_level);
+		dictionary.Add(GAME_COUNT_KEY, game_count);
+		dictionary.Add(LOCATION_CATEGORY, location_category);
+		dictionary.Add(APP_VERSION_KEY, app_version);
+		dictionary.Add(ENVIRONMENT_KEY, environment);
+		dictionary.Add(IDFV_GADID_KEY, idfv_gadid);
+		dictionary.Add(ANDROID_ID_KEY, android_id);
+		dictionary.Add(DEVICE_LANGUAGE_KEY, device_language);
+		dictionary.Add(DEVICE_MANUFACTURER_KEY, device_manufacturer);
+		dictionary.Add(DEVICE_MODEL_KEY, device_model);
+		dictionary.Add(INSTALL_TIME_KEY, install_time);
+		dictionary.Add(UID_KEY, uid);
+		dictionary.Add(USER_AGE_APP_KEY, user_age_app);
+		dictionary.Add(USER_GENDER_APP_KEY, user_gender_app);
+		dictionary.Add(USER_COUNTRY_APP_KEY, user_country_app);
+		dictionary.Add(USER_CITY_APP_KEY, user_city_app);
+		dictionary.Add(USER_FRIENDS_TOTAL_KEY, user_friends_total);
+		dictionary.Add(USER_FRIENDS_APP_KEY, user_friends_app);
+		dictionary.Add(USER_FRIENDS_INVITABLE_KEY, user_friends_invitable);
+		dictionary.Add(SCREEN_RESOLUTION_KEY, screen_resolution);
+		dictionary.Add(OS_VERSION_KEY, os_version);
+		dictionary.Add(EVENT_ID_KEY, event_id);
+		dictionary.Add(DEVICE_ROOT_KEY, device_root);
 		return dictionary;
 	}
 }

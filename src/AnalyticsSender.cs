@@ -169,7 +169,7 @@ public class AnalyticsSender : MonoBehaviour
 
         // Game count, level and level label are filled in only while the "game" scene is loaded.
         // Otherwise those fields keep whatever the caller set.
-        if (Application.loadedLevelName == "game")
+        if (Application.loadedLevelName == AppController.GAME_SCENE_NAME)
         {
             ev.game_count = GetGamesCount();
             // This uses the same numbering as max_level, so season 0 with level 0 is level 1, and

@@ -100,7 +100,7 @@ public class InviteWindow : BaseWindow {
     void ActionButton_OnClickUIItem(tk2dUIItem obj) {
         // The window closes and the callback runs before the invite is sent.
         CloseWindow(true);
-        var data = new InviteData(LangManager.GetText(LangElement.FriendInviteNotification), "http://apps.facebook.com/candy_boom");
+        var data = new InviteData(LangManager.GetText(LangElement.FriendInviteNotification), Constants.APP_LINK_FB);
         string id = obj.transform.parent.GetComponent<FriendInviteNode>().GetId();
         data.UserIds = new string[] { id };
         AppController.GetInstance().SocialWorker.Invite(data);

@@ -56,7 +56,7 @@ public class LevelUpWindow : BaseWindow
     private void CloseWindow() {
         OnWindowClose();
         // The menu scene is loaded after closing, whichever way the window is dismissed.
-        AppController.GetInstance().LoadSceneAsync("menu");
+        AppController.GetInstance().LoadSceneAsync(AppController.MENU_SCENE_NAME);
     }
 
     private void OnSharePressed(tk2dUIItem obj) {
@@ -64,9 +64,9 @@ public class LevelUpWindow : BaseWindow
         string message = "Bingo! I reached level " + _level + " in the game Candy Boom. Who can break the record?";
         string picturePast = "http://logos.static.candy-game.example/candy/logopost_en.png";
 		
-        var mine = new PostWallData(message, "http://apps.facebook.com/candy_boom", picturePast);
+        var mine = new PostWallData(message, Constants.APP_LINK_FB, picturePast);
 
-        mine.LinkSet.Add(SocialNetworkType.Facebook, "http://apps.facebook.com/candy_boom");
+        mine.LinkSet.Add(SocialNetworkType.Facebook, Constants.APP_LINK_FB);
         mine.MessageSet.Add(SocialNetworkType.Facebook, message);
         mine.PictureSet.Add(SocialNetworkType.Facebook, picturePast);
 	

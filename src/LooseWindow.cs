@@ -19,7 +19,7 @@ public class LooseWindow : BaseWindow {
 
     private void OnBackButtonClick(tk2dUIItem obj) {
         OnWindowClose();
-        AppController.GetInstance().LoadSceneAsync("menu");
+        AppController.GetInstance().LoadSceneAsync(AppController.MENU_SCENE_NAME);
 
     }
 
@@ -29,7 +29,7 @@ public class LooseWindow : BaseWindow {
             UserDataHolder.StartBattle();
             AdHelper.ReportSessionStarted();
             var control = AppController.GetInstance();
-            control.LoadSceneAsync("game");
+            control.LoadSceneAsync(AppController.GAME_SCENE_NAME);
             OnWindowClose();
         }
         else {

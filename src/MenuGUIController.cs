@@ -331,7 +331,7 @@ public class MenuGUIController : PreloaderController {
 
     private void OnInviteButtonClick(tk2dUIItem obj) {
         if (Application.internetReachability != NetworkReachability.NotReachable) {
-            _socialWorker.Invite(new InviteData("empty", "http://apps.facebook.com/candy_boom"));
+            _socialWorker.Invite(new InviteData("empty", Constants.APP_LINK_FB));
         }
     }
 

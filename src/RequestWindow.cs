@@ -184,7 +184,7 @@ public class RequestWindow : BaseWindow, IShareReciever {
             string message = LangManager.GetText(LangElement.AppRequestText1);
             // A new InviteData replaces the previous one. A late result for an earlier request
             // then no longer matches and is dropped.
-            _inviteData = new InviteData(message, "http://apps.facebook.com/candy_boom");
+            _inviteData = new InviteData(message, Constants.APP_LINK_FB);
             _inviteData.UserIds = ids.ToArray();
             _socialWorker.Request(_inviteData);
             shareIndication.StartShare();

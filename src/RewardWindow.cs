@@ -106,8 +106,8 @@ public class RewardWindow : BaseWindow {
 			SocialWorker sw = AppController.GetInstance().SocialWorker;
 			string message = "I won a prize in Candy Boom! Join the game! Have fun!";
 			string picture = "http://logos.static.example/candy/logopost_en.png";
-			PostWallData data = new PostWallData(message, "http://apps.facebook.com/candy_boom", picture);
-			data.LinkSet.Add(SocialNetworkType.Facebook, "http://apps.facebook.com/candy_boom");
+			PostWallData data = new PostWallData(message, Constants.APP_LINK_FB, picture);
+			data.LinkSet.Add(SocialNetworkType.Facebook, Constants.APP_LINK_FB);
 			data.MessageSet.Add(SocialNetworkType.Facebook, message);
 			data.PictureSet.Add(SocialNetworkType.Facebook, picture);
 			data.CaptionSet.Add(SocialNetworkType.Facebook, "Candy Boom");

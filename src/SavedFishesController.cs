@@ -77,7 +77,7 @@ public class SavedFishesController : MonoBehaviour
 	}
 	
 	private void OnExitButtonPressed(tk2dUIItem obj) {
-		AppController.GetInstance().LoadSceneAsync("map");
+		AppController.GetInstance().LoadSceneAsync(AppController.MAP_SCENE_NAME);
 	}
 	
 	private void OnRightButtonPressed(tk2dUIItem obj) {

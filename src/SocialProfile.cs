@@ -117,7 +117,7 @@ public class SocialProfile {
 		{
 			System.DateTime date = System.DateTime.Now;
 			// Facebook birthdays arrive as month/day/year, e.g. 03/15/1990.
-			if (System.DateTime.TryParseExact(res.birthday, "MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture,
+			if (System.DateTime.TryParseExact(res.birthday, FacebookSocialProfile.TIME_FORMAT, System.Globalization.CultureInfo.InvariantCulture,
 			                                  System.Globalization.DateTimeStyles.None, out date))
 			{
 				profile.Age = (int)((System.DateTime.Now - date).TotalDays / 365);

@@ -495,7 +495,7 @@ public class TaskController : MonoBehaviour
 
     void LoadMenu()
     {
-        AppController.GetInstance().LoadSceneAsync("menu");
+        AppController.GetInstance().LoadSceneAsync(AppController.MENU_SCENE_NAME);
     }
 
     private void ShowPostVictoryWindows(bool isGameNextScene)
@@ -518,7 +518,7 @@ public class TaskController : MonoBehaviour
         UserDataHolder.StartBattle();
         AdHelper.ReportSessionStarted();
 
-        AppController.GetInstance().LoadSceneAsync("game");
+        AppController.GetInstance().LoadSceneAsync(AppController.GAME_SCENE_NAME);
     }
 
     void ShowAppRateWindow(bool isGameNextScene)
@@ -555,7 +555,7 @@ public class TaskController : MonoBehaviour
 
     void ReturnToMenu()
     {
-        AppController.GetInstance().LoadSceneAsync("menu");
+        AppController.GetInstance().LoadSceneAsync(AppController.MENU_SCENE_NAME);
     }
 
     void FireOnLevelLooseEvent()

@@ -650,8 +650,8 @@ public class TilesDestroyer {
             }
         }
         if (_destroyedTiles == _tilesToDestoy) {
-            foreach (var item2 in itemToRelease) {
-                _poolController.ReleaseItem(item2 as MovingItem);
+            foreach (var releasedItem in itemToRelease) {
+                _poolController.ReleaseItem(releasedItem as MovingItem);
             }
 
             if (!_sequenceMode) {

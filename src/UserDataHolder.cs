@@ -138,7 +138,7 @@ public class UserDataHolder
 
         // CalcualteTimeOffer and IsLastOfferReady read this string back with DateTime.Parse, so
         // the format must stay parseable by them.
-        _userData.PrevOfferStartTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+        _userData.PrevOfferStartTime = DateTime.Now.ToString(UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
         _offerTimer = 0;
         FireOnOffersStatusChanges();
     }
@@ -227,7 +227,7 @@ public class UserDataHolder
         _firstOffer = false;
         _secondOffer = false;
         _vipOffer = false;
-        _userData.LastOfferPurchaseTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+        _userData.LastOfferPurchaseTime = DateTime.Now.ToString(UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
         CalcualteTimeOffer();
         FireOnOffersStatusChanges();
     }
@@ -1054,14 +1054,14 @@ public class UserDataHolder
             {
                 _userData.CrossPromoToken = false;
                 _userData.CrossPromoGoodiesToken = false;
-                _userData.CrossPromoTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                _userData.CrossPromoTime = DateTime.Now.ToString(UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         else
         {
             _userData.CrossPromoToken = false;
             _userData.CrossPromoGoodiesToken = false;
-            _userData.CrossPromoTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            _userData.CrossPromoTime = DateTime.Now.ToString(UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
         }
         WriteUserData();
     }
@@ -1085,7 +1085,7 @@ public class UserDataHolder
             {
                 Debug.Log(date);
                 date += diff;
-                _userData.LiveTime = date.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                _userData.LiveTime = date.ToString(UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
                 diff = DateTime.Now - date;
                 Debug.Log(date);
             }
@@ -1106,7 +1106,7 @@ public class UserDataHolder
                 // to now, so the partial period keeps counting. For example, 4000 s elapsed moves
                 // LiveTime forward 3600 s and leaves 400 s toward the next life.
                 var finalTime = date.Add(new TimeSpan(0, 0, remains*Constants.LIVE_RESTORE_TIME));
-                _userData.LiveTime = finalTime.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                _userData.LiveTime = finalTime.ToString(UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
 
                 if (count > 0)
                 {
@@ -1187,7 +1187,7 @@ public class UserDataHolder
                 {
                     _userData.DayGift = 0;
                 }
-                _userData.VisitTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                _userData.VisitTime = DateTime.Now.ToString(UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         else
@@ -1195,7 +1195,7 @@ public class UserDataHolder
             // The first visit only records the time and keeps DayGift at its stored value. This
             // method does not write, so the change is saved by a later write, such as the one in
             // CalculateCrossPromo.
-            _userData.VisitTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            _userData.VisitTime = DateTime.Now.ToString(UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -1220,7 +1220,7 @@ public class UserDataHolder
             _fakeLives = _userData.Lives;
             if (_userData.Lives == Constants.MAX_LIVES)
             {
-                _userData.LiveTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                _userData.LiveTime = DateTime.Now.ToString(UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
             }
             if (AppController.GetInstance().currentLevelVersion == LevelType.Normal)
             {

@@ -52,7 +52,7 @@ public class WinLevelWindow : BaseWindow {
             w.Init(level + 1, nextScore, newType, inSeason);
         }
         else {
-            AppController.GetInstance().LoadSceneAsync("menu");
+            AppController.GetInstance().LoadSceneAsync(AppController.MENU_SCENE_NAME);
         }
     }
 
