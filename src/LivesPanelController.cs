@@ -67,7 +67,7 @@
         private void RefreshTimer()
         {
             // After 30 minutes lives are recalculated, which presumably grants the next life.
-            if (UserDataHolder.GetTimer() > 30 * 60)
+            if (UserDataHolder.GetTimer() > Constants.LIVE_RESTORE_TIME)
             {
                 UserDataHolder.CalcualteLives();
             }
@@ -76,7 +76,7 @@
             UnlimitedText.gameObject.SetActive(false);
             // Each life takes 30 minutes; e.g. a timer at 1500 shows 05:00, and the text is blank
             // at full lives.
-            float rest = 30 * 60 - UserDataHolder.GetTimer();
+            float rest = Constants.LIVE_RESTORE_TIME - UserDataHolder.GetTimer();
             int min = (int)rest / 60;
             int sec = (int)rest % 60;
             string resultString = string.Empty;
