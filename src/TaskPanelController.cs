@@ -24,7 +24,7 @@ public class TaskPanelController : MonoBehaviour
     /// </summary>
     public void Init(TaskData currentTask)
     {
-        var inc = 0;
+        var nodeIndex = 0;
         _indexes = new Dictionary<TaskType, int>();
         
         foreach (var taskPanelNode in nodes)
@@ -46,20 +46,20 @@ public class TaskPanelController : MonoBehaviour
         }
         foreach (var task in currentTask.Tasks)
         { 
-            if (inc < nodes.Length)
+            if (nodeIndex < nodes.Length)
             {
-                nodes[inc].Init(task.Key, task.Value);
+                nodes[nodeIndex].Init(task.Key, task.Value);
                 // Throws if currentTask.Tasks repeats a key. When Tasks is a dictionary, its keys
                 // are unique.
-                _indexes.Add(task.Key, inc);
+                _indexes.Add(task.Key, nodeIndex);
             }
-            inc++;
+            nodeIndex++;
         }
     }
 
-    void ChangeNodePos(Transform nT, int xPos)
+    void ChangeNodePos(Transform nodeTransform, int xPos)
     {
-        nT.localPosition = new Vector3(xPos, nT.localPosition.y, nT.localPosition.z);
+        nodeTransform.localPosition = new Vector3(xPos, nodeTransform.localPosition.y, nodeTransform.localPosition.z);
     }
     
     public void RefreshText(TaskType type, int value)
