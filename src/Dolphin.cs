@@ -58,7 +58,7 @@ public class Dolphin : MonoBehaviour {
             // It moves at 750 * 1.3 = 975 units per second and counts as arrived within 10 units
             // of x = -600.
             if (distance > 10) {
-                _transform.localPosition = Vector3.MoveTowards(_transform.localPosition, _target, Time.deltaTime * 750 * 1.3f);
+                _transform.localPosition = Vector3.MoveTowards(_transform.localPosition, _target, Time.deltaTime * Constants.ITEM_SPEED * 1.3f);
             } else {
                 _isNeedMove = false;
                 _isUsePointPassed = true;

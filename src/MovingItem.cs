@@ -138,7 +138,7 @@ public class MovingItem : BaseItem
 			{
 				// Speed ramps from 375 units per second up to about 1125 as _additionalSpeed
 				// climbs toward 1, which takes roughly a third of a second.
-				_transform.localPosition = Vector3.MoveTowards(_transform.localPosition, _localPosTarget, Time.deltaTime * 750 * (0.5f + _additionalSpeed));
+				_transform.localPosition = Vector3.MoveTowards(_transform.localPosition, _localPosTarget, Time.deltaTime * Constants.ITEM_SPEED * (0.5f + _additionalSpeed));
 				
 				if (_additionalSpeed < 1)
 				{

@@ -173,7 +173,7 @@ public class SelectableItem : MovingItem
 				{
 					// The descent runs at 37.5 units per second, slower than the 75 units per
 					// second ascent.
-					MainGraphicsTransform.localPosition = Vector3.MoveTowards(MainGraphicsTransform.localPosition, _defaultJumpPosition, Time.deltaTime * 750 / 20);
+					MainGraphicsTransform.localPosition = Vector3.MoveTowards(MainGraphicsTransform.localPosition, _defaultJumpPosition, Time.deltaTime * Constants.ITEM_SPEED / 20);
 				}
 				else
 				{
@@ -184,7 +184,7 @@ public class SelectableItem : MovingItem
 			{
 				if ((MainGraphicsTransform.localPosition - _maxJumpPos).magnitude > 1)
 				{
-					MainGraphicsTransform.localPosition = Vector3.MoveTowards(MainGraphicsTransform.localPosition, _maxJumpPos, Time.deltaTime * 750 / MAX_JUMP);
+					MainGraphicsTransform.localPosition = Vector3.MoveTowards(MainGraphicsTransform.localPosition, _maxJumpPos, Time.deltaTime * Constants.ITEM_SPEED / MAX_JUMP);
 				}
 				else
 				{

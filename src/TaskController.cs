@@ -811,7 +811,7 @@ public class TaskController : MonoBehaviour
     {
         if(success)
         {
-            _steps += 3;
+            _steps += Constants.HELPER_STEPS;
             RefreshStepsText();
         }
         else
