@@ -1147,11 +1147,11 @@ public class FieldController : MonoBehaviour {
 				}
 				else
 				{
-					if (listH.Count < 4)
+					if (listH.Count < Constants.LONG_COUNT)
 					{
 						AddToHolder(listH, outputInfo, FigureType.Simple);
 					}
-					else if (listH.Count < 5)
+					else if (listH.Count < Constants.SUPER_LONG_COUNT)
 					{
 						AddToHolder(listH, outputInfo, FigureType.LongHorizontal);
 					}
@@ -1165,11 +1165,11 @@ public class FieldController : MonoBehaviour {
 
 		foreach (var listV in combosV)
 		{
-			if (listV.Count < 4)
+			if (listV.Count < Constants.LONG_COUNT)
 			{
 				AddToHolder(listV, outputInfo, FigureType.Simple);
 			}
-			else if (listV.Count < 5)
+			else if (listV.Count < Constants.SUPER_LONG_COUNT)
 			{
 				AddToHolder(listV, outputInfo, FigureType.LongVertical);
 
