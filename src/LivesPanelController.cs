@@ -7,12 +7,6 @@
     /// </summary>
     public class LivesPanelController : MonoBehaviour
     {
-        private const int MAX_LIVES = 5;
-        /// <summary>
-        /// 259200 s is three days of unlimited lives.
-        /// </summary>
-        private const int UNLIMITED_TIME = 259200;
-
         private float _timer = 0;
         public GameObject[] Bubbles;
         public GameObject[] Pluses;
@@ -81,7 +75,7 @@
             int sec = (int)rest % 60;
             string resultString = string.Empty;
 
-            if (GetLivesData() < MAX_LIVES)
+            if (GetLivesData() < Constants.MAX_LIVES)
             {
                 resultString = string.Format("{0}:{1}", min.ToString("D2"), sec.ToString("D2"));
             }
@@ -91,7 +85,7 @@
 
         private void RefreshTimerUnlimited()
         {
-            if (UserDataHolder.GetUnlimitedTime() > UNLIMITED_TIME)
+            if (UserDataHolder.GetUnlimitedTime() > Constants.UNLIMITED_TIME)
             {
                 UserDataHolder.CalcualteLives();
             }
@@ -102,7 +96,7 @@
             UnlimitedText.Text = LangManager.GetText(LangElement.UnlimLabel);
             UnlimitedText.Commit();
 
-            int rest = UNLIMITED_TIME - UserDataHolder.GetUnlimitedTime();
+            int rest = Constants.UNLIMITED_TIME - UserDataHolder.GetUnlimitedTime();
 
             TimeSpan t = new TimeSpan(0, 0, rest);
 
@@ -173,7 +167,7 @@
             }
             else
             {
-                if (GetLivesData() < MAX_LIVES)
+                if (GetLivesData() < Constants.MAX_LIVES)
                 {
 
                     UserDataHolder.IncreaseTimer();
